@@ -12,8 +12,6 @@ using System.Windows.Shapes;
 using Interop;
 using nUtils;
 using cyvoRio;
-using nViewUIStrings;
-using Resources;
 
 namespace BEV
 {

@@ -117,7 +117,7 @@ namespace BEV
         /// holds only windows not yet on this desktop. Windows missing from the dictionary are
         /// dropped from this desktop.
         /// </summary>
-        public void updateWindowsInc(Dictionary<IntPtr, WindowData> windowHashtable)
+        public void updateWindowsInc(Dictionary<IntPtr, Interop.WindowData> windowHashtable)
         {
             // first - remove all windows we know about that are no longer here
             for (int i = _windows.Count - 1; i >= 0; i--)
@@ -136,8 +136,12 @@ namespace BEV
         /// <summary>
         /// Stores a shallow copy, so the caller's view model keeps its own Z and position.
         /// </summary>
-        public void AddWindow(WindowViewModel windowVM, bool bOffest = true, bool bSelect = false)
+        public void AddWindow(WindowViewModel windowVM, bool bOffest = true, bool bSelect = false, bool forceAddIfMinimized = false)
         {
+            if (windowVM.IsMinimized && !forceAddIfMinimized)
+            {
+                return;
+            }
             var winVM = windowVM.ShallowCopy();
 
             // Raises Z to at least the pre-add count so the new window stacks above existing ones,
@@ -244,7 +248,7 @@ namespace BEV
                 }
 
                 // The real window goes just behind the app's main window, not above it.
-                WindowData.moveWindowBehindWindow(window.hwnd, BEVModel.Instance.mainhWnd);
+                Interop.WindowData.moveWindowBehindWindow(window.hwnd, BEVModel.Instance.mainhWnd);
             }
 
             updatePerDisplayWindowList();

@@ -1,6 +1,5 @@
 namespace BEV
 {
-    using cyvoRio.Core.DAL.Structs.wx86displayset;
     using System;
     using System.Windows;
     using System.Windows.Controls;

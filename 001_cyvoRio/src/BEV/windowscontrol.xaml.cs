@@ -54,7 +54,7 @@ namespace BEV
         void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             m_Desktop = (Desktop)this.DataContext;
-            ListBox parentListBox = (ListBox)nViewCpl.MainWindow.getMainWindow().FindName("MyDesktopsListBox");
+            ListBox parentListBox = (ListBox)cyvoRio.MainWindow.getMainWindow().FindName("MyDesktopsListBox");
             if (parentListBox != null)
             {
                 if (VisualTreeHelper.GetChildrenCount(parentListBox) > 0)
@@ -604,7 +604,7 @@ namespace BEV
         /// </summary>
         private bool applyDragModKey()
         {
-            if (nViewCpl.MainWindow.getMainWindow().ViewModel.GeneralData.EdgeSnapEnabled)
+            if (cyvoRio.MainWindow.getMainWindow().ViewModel.GeneralData.EdgeSnapEnabled)
             {
                 if (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl))
                 {
@@ -696,7 +696,7 @@ namespace BEV
         {
             if (e.ChangedButton == MouseButton.Left)
             {
-                if (nViewCpl.MainWindow.getMainWindow() is nViewCpl.MainWindow mainWindow)
+                if (cyvoRio.MainWindow.getMainWindow() is cyvoRio.MainWindow mainWindow)
                 {
                     if (mainWindow.FindName("MyDesktopsListBox") is ListBox listbox)
                     {

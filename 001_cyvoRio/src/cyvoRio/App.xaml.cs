@@ -38,8 +38,8 @@ namespace cyvoRio
             errorMessage += "  ";
             if (e.Exception.InnerException != null)
                 errorMessage += e.Exception.InnerException.Message;
-            MessageBox.Show(Application.Current.MainWindow, errorMessage, "Exception Caught", MessageBoxButton.OK,
-                            MessageBoxImage.Error);
+            MessageBox.Show(errorMessage, "Exception Caught", MessageBoxButton.OK,
+                            MessageBoxImage.Error, Application.Current.MainWindow);
             // Left unhandled after the message, so default handling still applies and the app
             // terminates.
             e.Handled = false;
@@ -82,7 +82,7 @@ namespace cyvoRio
             {
                 // Another copy already holds the mutex. Its window is found by title, restored if
                 // minimised and brought forward, and this copy exits.
-                IntPtr wHandle = nativeCalls.FindWindow(null, "NVIDIA RTX Desktop Manager");
+                IntPtr wHandle = nativeCalls.FindWindow(null, "Desktop Manager");
                 if (nativeCalls.IsIconic(wHandle) != 0)
                 {
                     nativeCalls.ShowWindow(wHandle, nativeCalls.SW_RESTORE);

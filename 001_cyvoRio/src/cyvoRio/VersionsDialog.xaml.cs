@@ -10,7 +10,6 @@ namespace cyvoRio
     using System.Diagnostics;
 
     using Interop;
-    using Logger;
 
     /// <summary>
     /// One row of the versions list. It is a struct, so a row is replaced whole, never changed in
