@@ -11,7 +11,6 @@ namespace cyvoRio
 
     using Translated_Resources;
     using nUtils;
-    using Logger;
 
     public partial class HotkeysPage : UserControl, INotifyPropertyChanged
     {
