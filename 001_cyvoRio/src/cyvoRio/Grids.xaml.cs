@@ -10,7 +10,6 @@ namespace cyvoRio
     using Application = System.Windows.Application;
     using System.Collections.ObjectModel;
     using System.Windows.Media.Animation;
-    using LOAD;
 
     /// <summary>
     /// Interaction logic for Grids.xaml

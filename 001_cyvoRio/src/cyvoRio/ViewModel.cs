@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Shapes;
 using Interop;
@@ -203,15 +204,7 @@ namespace cyvoRio
                 rects.Add(new Rect(0, 0, width, height));
             }
 
-            // Named as BEV names them: "monitor.1", "monitor.2"... or just "monitor" for one grid.
-            for (int i = 0; i < rects.Count; i++)
-            {
-                display.Grids.Add(new NViewGridData()
-                {
-                    GridRect = rects[i],
-                    GridName = (rects.Count == 1) ? display.MonitorName : display.MonitorName + "." + (i + 1)
-                });
-            }
+            display.setGrids(rects);
 
             GridCollection gridCollection = new GridCollection();
             gridCollection.initLinesCollection(rects);
@@ -229,6 +222,80 @@ namespace cyvoRio
                     GridLine = new Line() { X1 = l.X1, Y1 = l.Y1, X2 = l.X2, Y2 = l.Y2 }
                 });
             }
+        }
+
+        /// <summary>
+        /// Turns the display's grid lines into grids and gives them to the engine; while gridlines
+        /// are shared, the display of the same index on every desktop gets them too. Returns a
+        /// GridEditConstraintCode; on an error nothing changes.
+        /// </summary>
+        public uint ApplyNviewGridData(NViewDisplayData display)
+        {
+            List<Rect> rects;
+            uint code = NViewDisplayData.createGridRects(display.GridLines.Select(NViewDisplayData.toLineData), display.DisplayRect.Size, out rects);
+            if (code != (uint)GridEditConstraintCode.NViewContstants_NVIEW_NEW_GRIDLINE_NO_ERROR_CODE)
+            {
+                return code;
+            }
+            foreach (NViewDisplayData target in gridlineDisplays(display, (int)display.DisplayIdx))
+            {
+                target.setGrids(rects);
+                Nview.SetGrids(target.DesktopHandle, target.DisplayIdx, rects);
+            }
+            return code;
+        }
+
+        public void removeGridlines(NViewDisplayData display, int displayIndex)
+        {
+            foreach (NViewDisplayData target in gridlineDisplays(display, displayIndex))
+            {
+                target.GridLines.Clear();
+            }
+        }
+
+        /// <summary>
+        /// Removes the line at gridLineIndex and, over and over, every line at right angles that
+        /// ends on a removed line, so that no line is left floating.
+        /// </summary>
+        public void removeGridline(NViewDisplayData display, int displayIndex, int gridLineIndex)
+        {
+            List<LineData> lines = display.GridLines.Select(NViewDisplayData.toLineData).ToList();
+            List<int> removed = new List<int>() { gridLineIndex };
+            for (int r = 0; r < removed.Count; r++)
+            {
+                LineData cut = lines[removed[r]];
+                for (int i = 0; i < lines.Count; i++)
+                {
+                    if (!removed.Contains(i) && lines[i].isVertical() != cut.isVertical() &&
+                        (cut.Contains(lines[i].P1) || cut.Contains(lines[i].P2)))
+                    {
+                        removed.Add(i);
+                    }
+                }
+            }
+
+            // Shared lines are the same objects on every desktop.
+            List<NViewGridLineData> removedLines = removed.Select(i => display.GridLines[i]).ToList();
+            foreach (NViewDisplayData target in gridlineDisplays(display, displayIndex))
+            {
+                foreach (NViewGridLineData line in removedLines)
+                {
+                    target.GridLines.Remove(line);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The displays that share the display's grid lines: itself, or while gridlines are not
+        /// per desktop, the display at displayIndex on every desktop.
+        /// </summary>
+        private IEnumerable<NViewDisplayData> gridlineDisplays(NViewDisplayData display, int displayIndex)
+        {
+            if (GeneralData.PerDesktopGridlinesEnabled)
+            {
+                return new NViewDisplayData[] { display };
+            }
+            return Desktops.Collection.Select(desktop => desktop.Displays[displayIndex]).ToList();
         }
 
         private void updateDesktopNames()

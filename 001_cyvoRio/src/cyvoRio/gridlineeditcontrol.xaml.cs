@@ -176,7 +176,7 @@ namespace cyvoRio
                     // Z-order is set on the ContentPresenter because the item containers, not the
                     // Lines, are the children of the items panel Canvas. Raising the selected one
                     // keeps it above crossing lines.
-                    GridlineEditControl.SetZIndex(getParentContentPresenter(selectedGridLine), 0);
+                    Panel.SetZIndex(getParentContentPresenter(selectedGridLine), 0);
                     // A local Stroke value replaces the GridlinesColor binding on this line from
                     // then on.
                     selectedGridLine.Stroke = new SolidColorBrush(Colors.Black);
@@ -186,7 +186,7 @@ namespace cyvoRio
                 // highlight newly selected gridline
                 if (null != selectedGridLine)
                 {
-                    GridlineEditControl.SetZIndex(getParentContentPresenter(selectedGridLine), 1);
+                    Panel.SetZIndex(getParentContentPresenter(selectedGridLine), 1);
                     selectedGridLine.Stroke = new SolidColorBrush(Colors.Red);
                     // keyboard focus
                     FocusManager.SetFocusedElement(this, selectedGridLine);
@@ -910,7 +910,7 @@ namespace cyvoRio
 
                 // percentage view MenuItem
                 MenuItem miViewAsPercent = new MenuItem();
-                miViewAsPercent.Header = cyvoRio.Translated_Resources.Properties.intl.ZZZ_View_As_Percentage;
+                miViewAsPercent.Header = Translated_Resources.Properties.intl.ZZZ_View_As_Percentage;
                 miViewAsPercent.Click += new RoutedEventHandler(TogglePctView);
                 bool bPctView = false; // False is mils, True is percentage
                 DesktopExplorerControl deskExp = DesktopExplorerControl.getParentDeskExp(this);
@@ -926,20 +926,20 @@ namespace cyvoRio
                     // add context menu when gridline is right-clicked
                     // delete selected gridline MenuItem
                     MenuItem miDelete = new MenuItem();
-                    miDelete.Header = cyvoRio.Translated_Resources.Properties.intl.Delete_selected_gridline;
+                    miDelete.Header = Translated_Resources.Properties.intl.Delete_selected_gridline;
                     miDelete.InputGestureText = "DEL";
                     miDelete.Click += new RoutedEventHandler(DeleteSelectedGridline);
                     ctx.Items.Add(miDelete);
                 }
                 // delete all gridlines MenuItem
                 MenuItem miDeleteAll = new MenuItem();
-                miDeleteAll.Header = cyvoRio.Translated_Resources.Properties.intl.Delete_all_gridlines;
+                miDeleteAll.Header = Translated_Resources.Properties.intl.Delete_all_gridlines;
                 miDeleteAll.Click += new RoutedEventHandler(DeleteAllGridlines);
                 ctx.Items.Add(miDeleteAll);
 
                 // delete all gridlines on selected display MenuItem
                 MenuItem miDeleteAllOnDisplay = new MenuItem();
-                miDeleteAllOnDisplay.Header = cyvoRio.Translated_Resources.Properties.intl.Delete_all_gridlines_on_selected_display;
+                miDeleteAllOnDisplay.Header = Translated_Resources.Properties.intl.Delete_all_gridlines_on_selected_display;
                 miDeleteAllOnDisplay.Click += new RoutedEventHandler(DeleteAllDisplayGridlines);
                 ctx.Items.Add(miDeleteAllOnDisplay);
 
@@ -948,7 +948,7 @@ namespace cyvoRio
                 {
                     // delete all gridlines on selected desktop MenuItem
                     MenuItem miDeleteAllOnDesktop = new MenuItem();
-                    miDeleteAllOnDesktop.Header = cyvoRio.Translated_Resources.Properties.intl.Delete_all_gridlines_on_selected_desktop;
+                    miDeleteAllOnDesktop.Header = Translated_Resources.Properties.intl.Delete_all_gridlines_on_selected_desktop;
                     miDeleteAllOnDesktop.Click += new RoutedEventHandler(DeleteAllDesktopGridlines);
                     ctx.Items.Add(miDeleteAllOnDesktop);
                 }
