@@ -72,8 +72,8 @@ namespace cyvoRio
         
         public int GetDesktopIndex()
         {
-            // Walks up to the nearest DesktopControl ancestor. With none found, 0 is returned, the
-            // same as the first desktop.
+            // Walks up to the nearest DesktopControl ancestor. With none found (a single display is
+            // shown), the explorer's chosen desktop is returned.
             DependencyObject srcContext = VisualTreeHelper.GetParent(this);
             
             while (srcContext != null)
@@ -92,7 +92,8 @@ namespace cyvoRio
                 return Convert.ToInt32(dc.Tag);
             }
 
-            return 0;
+            DesktopExplorerControl deskExp = DesktopExplorerControl.getParentDeskExp(this);
+            return (deskExp != null && deskExp.DesktopViewIndex > 0) ? deskExp.DesktopViewIndex : 0;
         }
 
         
