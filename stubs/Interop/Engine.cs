@@ -292,58 +292,14 @@ namespace Interop
         }
 
         /// <summary>
-        /// Splits a command line into program path and parameters: a quoted path ends at the next
-        /// quote, an unquoted one after the first ".exe" followed by white space or the end, else
-        /// at the first white space.
+        /// Splits a command line as the engine writes it ("path" parameters) into the program path
+        /// and the parameters.
         /// </summary>
         internal static string SplitCommandLine(string cmdLine, out string parameters)
         {
-            parameters = "";
-            if (string.IsNullOrWhiteSpace(cmdLine))
-            {
-                return "";
-            }
-            string cmd = cmdLine.TrimStart();
-            string exe;
-            int end;
-            if (cmd[0] == '"')
-            {
-                int close = cmd.IndexOf('"', 1);
-                if (close < 0)
-                {
-                    close = cmd.Length;
-                }
-                exe = cmd.Substring(1, close - 1);
-                end = Math.Min(close + 1, cmd.Length);
-            }
-            else
-            {
-                end = -1;
-                int ext = cmd.IndexOf(".exe", StringComparison.OrdinalIgnoreCase);
-                while (ext >= 0 && end < 0)
-                {
-                    int after = ext + 4;
-                    if (after == cmd.Length || char.IsWhiteSpace(cmd[after]))
-                    {
-                        end = after;
-                    }
-                    else
-                    {
-                        ext = cmd.IndexOf(".exe", after, StringComparison.OrdinalIgnoreCase);
-                    }
-                }
-                if (end < 0)
-                {
-                    end = 0;
-                    while (end < cmd.Length && !char.IsWhiteSpace(cmd[end]))
-                    {
-                        end++;
-                    }
-                }
-                exe = cmd.Substring(0, end);
-            }
-            parameters = cmd.Substring(end).Trim();
-            return exe;
+            string[] parts = cmdLine.Split(new char[] { '"' }, 3);
+            parameters = parts.Length > 2 ? parts[2].Trim() : "";
+            return parts.Length > 1 ? parts[1] : cmdLine;
         }
 
         /// <summary>

@@ -171,10 +171,6 @@ namespace Interop
         /// </summary>
         public void apply()
         {
-            if (action == null)
-            {
-                throw new InvalidOperationException("A hotkey command needs an action.");
-            }
             Registered registered = new Registered
             {
                 Hotkey = hotkey,
