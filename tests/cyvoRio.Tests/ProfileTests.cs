@@ -33,6 +33,7 @@ namespace cyvoRio.Tests
             Assert.True(loaded.WindowTransparentDragEnabled);
 
             profiles.DeleteProfile("Profile round trip");
+            Assert.False(Lists(profiles, "Profile round trip"));
             Assert.False(Lists(new ProfileCollection(), "Profile round trip"));
             options.FillGeneralDataFromNview();
             options.WindowTransparentDragEnabled = false;

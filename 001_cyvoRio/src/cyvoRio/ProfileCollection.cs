@@ -46,12 +46,13 @@ namespace cyvoRio
         }
         public void DeleteProfile(string profileName)
         {
-            // Single throws if no entry, or more than one, has this name. The entry stays in
+            // Single throws if no entry, or more than one, has this name. The entry leaves
             // Collection after the backend delete.
             NViewProfileData obj = Collection.Single(x => x.ProfileName == profileName);
             if (obj != null)
             {
                 Nview.DeleteProfile(profileName);
+                Collection.Remove(obj);
             }
         }
         public void LoadProfile(string profileName,bool loadCoreSettings,bool loadApps)

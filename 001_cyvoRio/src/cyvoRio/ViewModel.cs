@@ -19,6 +19,7 @@ namespace cyvoRio
     {
         private ProfileCollection _Profiles;
         private bool _AutoWindowUpdates;
+        private string _SelectedProfileName;
 
         public ViewModel()
         {
@@ -64,6 +65,23 @@ namespace cyvoRio
                 bool start = value && !_AutoWindowUpdates;
                 _AutoWindowUpdates = value;
                 if (start)
+                {
+                    updateAppWindows();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The profile selected on the Profiles page, null for none. The app windows carry it as
+        /// their ProfileName (intl.Auto_Save while none is), so a change refreshes them.
+        /// </summary>
+        public string SelectedProfileName
+        {
+            get { return _SelectedProfileName; }
+            set
+            {
+                _SelectedProfileName = value;
+                if (AutoWindowUpdates)
                 {
                     updateAppWindows();
                 }
@@ -348,7 +366,7 @@ namespace cyvoRio
                     AppName = wl.m_strAppName,
                     ExclusiveAppName = wl.m_strAppName,
                     AppParameters = WindowData.getParamsFromCmdLine(wl.strCmdLine),
-                    ProfileName = intl.Auto_Save,
+                    ProfileName = SelectedProfileName ?? intl.Auto_Save,
                     AppWindowStateFlags = wl.dwWindowStateFlags
                 };
                 string appPath = WindowData.getExeFromCmdLine(wl.strCmdLine);
