@@ -24,14 +24,11 @@ namespace cyvoRio
 
         private void LoadButton_Click(object sender, RoutedEventArgs e)
         {
-            NViewProfileData selected = customProfileListbox.SelectedItem as NViewProfileData;
-            if (selected == null)
+            ProfilePropertiesDialog dlg = selectedProfileDialog();
+            if (dlg == null)
             {
                 return;
             }
-            // Setting the name also switches the caption to loading and makes the name read-only.
-            ProfilePropertiesDialog dlg = new ProfilePropertiesDialog();
-            dlg.ProfileName = selected.ProfileName;
             dlg.OK_Button.Click += (s, args) =>
             {
                 ViewModel.Profiles.LoadProfile(dlg.ProfileName, true, true);
@@ -63,13 +60,11 @@ namespace cyvoRio
 
         private void DeleteButton_Click(object sender, RoutedEventArgs e)
         {
-            NViewProfileData selected = customProfileListbox.SelectedItem as NViewProfileData;
-            if (selected == null)
+            ProfilePropertiesDialog dlg = selectedProfileDialog();
+            if (dlg == null)
             {
                 return;
             }
-            ProfilePropertiesDialog dlg = new ProfilePropertiesDialog();
-            dlg.ProfileName = selected.ProfileName;
             dlg.DlgCaption.Text = "Delete Profile";
             dlg.OK_Button.Click += (s, args) =>
             {
@@ -78,6 +73,22 @@ namespace cyvoRio
                 MainWindow.getMainWindow().hideDialog(dlg);
             };
             showProfileDialog(dlg);
+        }
+
+        /// <summary>
+        /// A dialog for the selected profile, null while none is selected. Setting the name also
+        /// switches the caption to loading and makes the name read-only.
+        /// </summary>
+        private ProfilePropertiesDialog selectedProfileDialog()
+        {
+            NViewProfileData selected = customProfileListbox.SelectedItem as NViewProfileData;
+            if (selected == null)
+            {
+                return null;
+            }
+            ProfilePropertiesDialog dlg = new ProfilePropertiesDialog();
+            dlg.ProfileName = selected.ProfileName;
+            return dlg;
         }
 
         /// <summary>

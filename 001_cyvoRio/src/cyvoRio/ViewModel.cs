@@ -105,11 +105,7 @@ namespace cyvoRio
                 case Nview.NVIEW_TVMSG_DESKTOP_REMOVED:
                 case Nview.NVIEW_TVMSG_DESKTOP_LIST_CHANGED:
                 case Nview.NVIEW_TVMSG_DISPLAY_CHANGED:
-                    loadDesktops();
-                    if (AutoWindowUpdates)
-                    {
-                        updateAppWindows();
-                    }
+                    reloadDesktops();
                     break;
                 case Nview.NVIEW_TVMSG_DESKTOP_NAME_CHANGED:
                     updateDesktopNames();
@@ -131,11 +127,16 @@ namespace cyvoRio
             // so the lines are loaded anew when the mode changes.
             if (e.PropertyName == "PerDesktopGridlinesEnabled")
             {
-                loadDesktops();
-                if (AutoWindowUpdates)
-                {
-                    updateAppWindows();
-                }
+                reloadDesktops();
+            }
+        }
+
+        private void reloadDesktops()
+        {
+            loadDesktops();
+            if (AutoWindowUpdates)
+            {
+                updateAppWindows();
             }
         }
 
