@@ -1,12 +1,14 @@
 // Stand-in for the desktop-manager engine of the display driver, a host this machine lacks.
 // The engine's state, kept in memory for the life of the process: switch, options, displays,
-// desktops with their grids, the table of managed windows, profiles and notifications.
+// desktops with their grids, the table of managed windows, profiles and notifications. The
+// switch and the UI-launched flag also last between starts, in one small file.
 
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
 
@@ -75,6 +77,7 @@ namespace Interop
     internal sealed class EngineProfile
     {
         public string Name;
+        public List<string> Desktops = new List<string>();
         public EngineOptions Options;
         // Grids by desktop name; null when the profile was saved without grids.
         public Dictionary<string, List<List<Rect>>> Grids;
@@ -84,23 +87,21 @@ namespace Interop
 
     internal static class Engine
     {
-        internal static bool Enabled = true;
+        // Win32 is there only on Windows; where there is no window system (the tests under Mono)
+        // the stand-in makes no Win32 call.
+        internal static readonly bool HasWindows = Environment.OSVersion.Platform == PlatformID.Win32NT;
+
+        private static readonly string StateFile = Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "cyvoRio", "engine.txt");
+
+        internal static bool Enabled;
         internal static bool UiNthLaunch;
         internal static bool HotkeysEnabled = true;
         internal static string StartupProfile = "";
         internal static EngineOptions Options = new EngineOptions();
         internal static IntPtr NotificationWindow = IntPtr.Zero;
 
-        internal static readonly List<EngineDisplay> Displays = new List<EngineDisplay>
-        {
-            new EngineDisplay
-            {
-                Name = "Display 1",
-                MonGridId = 1u << 16,
-                Rect = new Rect(0, 0, 1920, 1080),
-                WorkArea = new Rect(0, 0, 1920, 1040)
-            }
-        };
+        internal static readonly List<EngineDisplay> Displays = MachineDisplays();
 
         internal static readonly List<EngineDesktop> Desktops = new List<EngineDesktop>();
         internal static uint ActiveDesktop;
@@ -109,9 +110,114 @@ namespace Interop
 
         private static uint nextDesktopHandle = 1;
 
+        // The window event hooks while a window is registered, and their delegate, kept alive.
+        private static readonly Native.WinEventProc WinEventCallback = OnWinEvent;
+        private static readonly List<IntPtr> WinEventHooks = new List<IntPtr>();
+
         static Engine()
         {
             ActiveDesktop = AddDesktop("Desktop 1").Handle;
+            // No file, as on a new install: switched off, the flag unset.
+            string[] state = File.Exists(StateFile) ? File.ReadAllLines(StateFile) : new string[0];
+            Enabled = state.Length > 0 && state[0] == bool.TrueString;
+            UiNthLaunch = state.Length > 1 && state[1] == bool.TrueString;
+        }
+
+        internal static void SaveState()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(StateFile));
+            File.WriteAllLines(StateFile, new string[] { Enabled.ToString(), UiNthLaunch.ToString() });
+        }
+
+        /// <summary>
+        /// The machine's monitors in the order the system lists them, or one fixed 1920x1080
+        /// display where there is no window system. A display's id has its number in the high 16
+        /// bits and low bits no grid cell uses.
+        /// </summary>
+        private static List<EngineDisplay> MachineDisplays()
+        {
+            List<EngineDisplay> displays = new List<EngineDisplay>();
+            if (!HasWindows)
+            {
+                displays.Add(NewDisplay(1, new Rect(0, 0, 1920, 1080), new Rect(0, 0, 1920, 1040)));
+                return displays;
+            }
+            Native.EnumDisplayMonitors(IntPtr.Zero, IntPtr.Zero, (monitor, hdc, rect, lParam) =>
+            {
+                Native.MONITORINFO info = new Native.MONITORINFO();
+                info.cbSize = Marshal.SizeOf(typeof(Native.MONITORINFO));
+                if (Native.GetMonitorInfo(monitor, ref info))
+                {
+                    displays.Add(NewDisplay(displays.Count + 1, Native.ToRect(info.rcMonitor), Native.ToRect(info.rcWork)));
+                }
+                return true;
+            }, IntPtr.Zero);
+            return displays;
+        }
+
+        private static EngineDisplay NewDisplay(int number, Rect rect, Rect workArea)
+        {
+            return new EngineDisplay { Name = "Display " + number, MonGridId = ((uint)number << 16) | 0xFFFFu, Rect = rect, WorkArea = workArea };
+        }
+
+        /// <summary>
+        /// Reports window changes to the registered window while hooked: a new app window shown
+        /// enters the table (APP_CREATED), a managed window destroyed leaves it (APP_DESTROYED),
+        /// a move or resize ended, a minimize or restore (APP_MOVED), the foreground (APP_ACTIVATED).
+        /// </summary>
+        internal static void HookWindowEvents(bool hook)
+        {
+            foreach (IntPtr h in WinEventHooks)
+            {
+                Native.UnhookWinEvent(h);
+            }
+            WinEventHooks.Clear();
+            if (hook && HasWindows)
+            {
+                WinEventHooks.Add(Native.SetWinEventHook(Native.EVENT_SYSTEM_FOREGROUND, Native.EVENT_SYSTEM_MINIMIZEEND,
+                                                         IntPtr.Zero, WinEventCallback, 0, 0, Native.WINEVENT_OUTOFCONTEXT));
+                WinEventHooks.Add(Native.SetWinEventHook(Native.EVENT_OBJECT_DESTROY, Native.EVENT_OBJECT_SHOW,
+                                                         IntPtr.Zero, WinEventCallback, 0, 0, Native.WINEVENT_OUTOFCONTEXT));
+            }
+        }
+
+        private static void OnWinEvent(IntPtr hook, uint eventType, IntPtr hwnd, int idObject, int idChild, uint eventThread, uint eventTime)
+        {
+            if (hwnd == IntPtr.Zero || idObject != Native.OBJID_WINDOW || idChild != 0)
+            {
+                return;
+            }
+            bool managed = Windows.ContainsKey(hwnd);
+            switch (eventType)
+            {
+                case Native.EVENT_OBJECT_SHOW:
+                    if (!managed && IsAppWindow(hwnd) && TakeWindow(hwnd, ActiveDesktop) != null)
+                    {
+                        Post(Nview.NVIEW_WM_TWINVIEW_NOTIFY_APP_CREATED, 0, hwnd);
+                    }
+                    break;
+                case Native.EVENT_OBJECT_DESTROY:
+                    if (managed)
+                    {
+                        Windows.Remove(hwnd);
+                        Post(Nview.NVIEW_WM_TWINVIEW_NOTIFY_APP_DESTROYED, 0, hwnd);
+                    }
+                    break;
+                case Native.EVENT_SYSTEM_MOVESIZEEND:
+                case Native.EVENT_SYSTEM_MINIMIZESTART:
+                case Native.EVENT_SYSTEM_MINIMIZEEND:
+                    if (managed)
+                    {
+                        Post(Nview.NVIEW_WM_TWINVIEW_NOTIFY_APP_MOVED, 0, hwnd);
+                    }
+                    break;
+                case Native.EVENT_SYSTEM_FOREGROUND:
+                    if (managed)
+                    {
+                        Post(Nview.NVIEW_WM_TWINVIEW_NOTIFY_APP_ACTIVATED, 0, hwnd);
+                    }
+                    break;
+            }
         }
 
         internal static void Post(uint msg, uint wParam, IntPtr lParam)
@@ -167,12 +273,13 @@ namespace Interop
         /// The grid cells of a display as the program's GridCollection numbers them: no grids (or
         /// one empty rectangle) mean one cell over the whole display; cells are clipped to the
         /// work area, those outside it are dropped, and the rest take the display's id plus 0, 1,
-        /// 2... Rectangles are display-relative.
+        /// 2... Rectangles are display-relative. While per-desktop gridlines are off every desktop
+        /// has desktop 0's grids.
         /// </summary>
         internal static List<GridCell> Cells(EngineDesktop desktop, int displayIdx)
         {
             EngineDisplay display = Displays[displayIdx];
-            List<Rect> rects = new List<Rect>(desktop.Grids[displayIdx]);
+            List<Rect> rects = new List<Rect>((Options.PerDesktopGridlines ? desktop : Desktops[0]).Grids[displayIdx]);
             Rect whole = new Rect(0, 0, display.Rect.Width, display.Rect.Height);
             if (rects.Count == 0)
             {
@@ -199,20 +306,32 @@ namespace Interop
         }
 
         /// <summary>
-        /// The managed windows, topmost first. Windows that no longer exist leave the table. No
-        /// Win32 call is made while the table is empty.
+        /// An app window: visible, with a title, no owner and no tool window.
+        /// </summary>
+        internal static bool IsAppWindow(IntPtr hwnd)
+        {
+            return Native.IsWindowVisible(hwnd) && Native.GetWindowTextLength(hwnd) > 0 &&
+                   Native.GetWindow(hwnd, Native.GW_OWNER) == IntPtr.Zero &&
+                   (Native.GetWindowLong(hwnd, Native.GWL_EXSTYLE) & (int)Nview.LAYEREDWINEXFLAGS.WS_EX_TOOLWINDOW) == 0;
+        }
+
+        /// <summary>
+        /// The managed windows, topmost first. Every app window not yet in the table enters it on
+        /// the active desktop; windows that no longer exist leave it. No Win32 call is made where
+        /// there is no window system.
         /// </summary>
         internal static List<ManagedWindow> ZOrder()
         {
             List<ManagedWindow> ordered = new List<ManagedWindow>();
-            if (Windows.Count == 0)
+            if (!HasWindows)
             {
                 return ordered;
             }
             Native.EnumWindows((hwnd, lParam) =>
             {
                 ManagedWindow window;
-                if (Windows.TryGetValue(hwnd, out window))
+                if (Windows.TryGetValue(hwnd, out window) ||
+                    (IsAppWindow(hwnd) && (window = TakeWindow(hwnd, ActiveDesktop)) != null))
                 {
                     ordered.Add(window);
                 }
@@ -229,7 +348,7 @@ namespace Interop
 
         /// <summary>
         /// Takes a window into the table with the path of its process as app name; null when the
-        /// handle is no window.
+        /// handle is no window or its process has ended.
         /// </summary>
         internal static ManagedWindow TakeWindow(IntPtr hwnd, uint desktop)
         {
@@ -239,16 +358,23 @@ namespace Interop
             {
                 return null;
             }
-            Process process = Process.GetProcessById((int)processId);
             string path;
             try
             {
-                path = process.MainModule.FileName;
+                Process process = Process.GetProcessById((int)processId);
+                try
+                {
+                    path = process.MainModule.FileName;
+                }
+                catch (Win32Exception)
+                {
+                    // The modules of an elevated process cannot be read; its name must do.
+                    path = process.ProcessName;
+                }
             }
-            catch (Win32Exception)
+            catch (Exception e) when (e is ArgumentException || e is InvalidOperationException)
             {
-                // The modules of an elevated process cannot be read; its name must do.
-                path = process.ProcessName;
+                return null;
             }
             ManagedWindow window = new ManagedWindow
             {

@@ -74,6 +74,7 @@ namespace Interop
         public static void SetNviewEnabled(bool enable)
         {
             Engine.Enabled = enable;
+            Engine.SaveState();
             Engine.Notify(NVIEW_TVMSG_DESKTOP_LIST_CHANGED, 0);
         }
 
@@ -91,6 +92,7 @@ namespace Interop
         public static void SetUiNthLaunch(bool value)
         {
             Engine.UiNthLaunch = value;
+            Engine.SaveState();
         }
 
         // Notifications
@@ -98,6 +100,7 @@ namespace Interop
         public static void RegisterNotificationWindow(IntPtr hwnd)
         {
             Engine.NotificationWindow = hwnd;
+            Engine.HookWindowEvents(true);
         }
 
         public static void UnregisterNotificationWindow(IntPtr hwnd)
@@ -105,6 +108,7 @@ namespace Interop
             if (Engine.NotificationWindow == hwnd)
             {
                 Engine.NotificationWindow = IntPtr.Zero;
+                Engine.HookWindowEvents(false);
             }
         }
 
@@ -265,7 +269,7 @@ namespace Interop
 
         /// <summary>
         /// Appends each display of the active desktop and, where a display has more than one grid
-        /// cell, each cell ("Display 1.1", "Display 1.2"...). The first cell has the display's id.
+        /// cell, each cell ("Display 1.1", "Display 1.2"...).
         /// </summary>
         public static void getMonitorNames(List<MonGridData> monitorGridList)
         {
@@ -286,11 +290,13 @@ namespace Interop
         }
 
         /// <summary>
-        /// Keeps the rectangles (display-relative pixels) for one display of one desktop, or of
-        /// every desktop while per-desktop gridlines are off.
+        /// Keeps the rectangles (display-relative pixels, each edge rounded to a whole pixel) for
+        /// one display of one desktop, or of every desktop while per-desktop gridlines are off.
         /// </summary>
         public static void SetGrids(uint desktopHandle, uint displayIdx, List<Rect> rects)
         {
+            rects = rects.ConvertAll(r => new Rect(new Point(Math.Round(r.Left), Math.Round(r.Top)),
+                                                   new Point(Math.Round(r.Right), Math.Round(r.Bottom))));
             EngineDesktop desktop = Engine.FindDesktop(desktopHandle);
             if (desktop == null || displayIdx >= Engine.Displays.Count)
             {
@@ -313,12 +319,6 @@ namespace Interop
         {
             // The engine writes its grids to its store here; SetGrids has already kept them in
             // memory, so nothing is left to do.
-        }
-
-        public static void showMonGridIDOverlay(bool showGrids)
-        {
-            // The engine draws identification numbers on the monitors; the stand-in has no screen
-            // of its own to draw them on.
         }
 
         // Miscellaneous

@@ -26,6 +26,7 @@ namespace Interop
         public static void SaveProfile(string profileName, bool saveCoreSettings, bool saveApps, bool saveGrids, bool minimizeExistingApps)
         {
             EngineProfile profile = new EngineProfile { Name = profileName, MinimizeExistingApps = minimizeExistingApps };
+            profile.Desktops = Engine.Desktops.ConvertAll(d => d.Name);
             if (saveCoreSettings)
             {
                 profile.Options = Engine.Options.Clone();
@@ -75,8 +76,9 @@ namespace Interop
         }
 
         /// <summary>
-        /// Puts the saved options and grids back, minimizes the managed windows if the profile
-        /// asks for it, and launches the saved apps.
+        /// Re-creates the profile's missing desktops (while there is room), puts the saved options
+        /// and grids back, minimizes the managed windows if the profile asks for it, and launches
+        /// the saved apps.
         /// </summary>
         public static void LoadProfile(string profileName)
         {
@@ -84,6 +86,13 @@ namespace Interop
             if (profile == null)
             {
                 return;
+            }
+            foreach (string name in profile.Desktops)
+            {
+                if (!Engine.Desktops.Exists(d => d.Name == name) && Engine.Desktops.Count < NVIEW_MAX_DESKTOPS)
+                {
+                    Engine.Notify(NVIEW_TVMSG_DESKTOP_ADDED, Engine.AddDesktop(name).Handle);
+                }
             }
             if (profile.Options != null)
             {
@@ -135,7 +144,8 @@ namespace Interop
 
         /// <summary>
         /// Replaces the parameters (the command line after the program path) of the profile's
-        /// first app of that name, or removes that app when they are "#DELETE#".
+        /// first app of that name, and of the app's managed windows, or removes that app when
+        /// they are "#DELETE#".
         /// </summary>
         public static void updateProfileApp(string profileName, string appName, string parameters)
         {
@@ -162,6 +172,13 @@ namespace Interop
                 cmdLine += " " + parameters.Trim();
             }
             profile.Apps[index].strCmdLine = cmdLine;
+            foreach (ManagedWindow window in Engine.Windows.Values)
+            {
+                if (window.AppName == appName)
+                {
+                    window.CmdLine = cmdLine;
+                }
+            }
         }
 
         public static void loadProfileApp(string profileName, string appName)

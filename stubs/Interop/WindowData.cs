@@ -295,9 +295,37 @@ namespace Interop
             }
         }
 
+        /// <summary>
+        /// Appends the system's taskbars, on every desktop.
+        /// </summary>
         public void getTaskbarWindows()
         {
-            // The stand-in has no taskbar of its own to report.
+            if (!Engine.HasWindows)
+            {
+                return;
+            }
+            int active = Math.Max(0, Engine.Desktops.FindIndex(d => d.Handle == Engine.ActiveDesktop));
+            Native.EnumWindows((hwnd, lParam) =>
+            {
+                StringBuilder className = new StringBuilder(64);
+                Native.GetClassName(hwnd, className, className.Capacity);
+                if (className.ToString() == "Shell_TrayWnd" || className.ToString() == "Shell_SecondaryTrayWnd")
+                {
+                    Add(new WindowData
+                    {
+                        hwnd = hwnd,
+                        dwWindowStateFlags = Nview.NVIEW_APPFLAG_VOA,
+                        m_desktopIdx = active,
+                        m_bIsTaskbar = true,
+                        m_bVisibleOnAll = true,
+                        m_RestoreRect = WindowData.getRect(hwnd),
+                        m_strAppName = "",
+                        strCmdLine = "",
+                        strModernAppPath = ""
+                    });
+                }
+                return true;
+            }, IntPtr.Zero);
         }
     }
 }

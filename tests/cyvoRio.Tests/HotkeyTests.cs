@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Windows;
 using System.Windows.Input;
 using cyvoRio;
 using Interop;
@@ -75,7 +77,7 @@ namespace cyvoRio.Tests
         }
 
         [Fact]
-        public void ParameterTextNamesTheDesktopOrAnUnknownDisplay()
+        public void ParameterTextNamesTheDesktopEachDisplayAndGridCellOrAnUnknownDisplay()
         {
             DesktopData desktop = Nview.getDesktopData()[0];
             HotkeyCommand toDesktop = new HotkeyCommand();
@@ -87,6 +89,17 @@ namespace cyvoRio.Tests
             toDisplay.action = FindAction(a => a.IsParamMonitor());
             toDisplay.uiMonGridID = 0xFFFF0000;
             Assert.Equal("<unknown display name>", toDisplay.paramToString);
+
+            Nview.SetGrids(desktop.m_hDesktop, 0, new List<Rect> { new Rect(0, 0, 960, 1040), new Rect(960, 0, 960, 1040) });
+            HotkeyCommand toCell = new HotkeyCommand();
+            toCell.action = toDisplay.action;
+            Assert.Equal(3, toCell.MonitorGridList.Count);
+            foreach (MonGridData entry in toCell.MonitorGridList)
+            {
+                toCell.uiMonGridID = entry.MonGridID;
+                Assert.Equal(entry.MonGridName, toCell.paramToString);
+            }
+            Nview.SetGrids(desktop.m_hDesktop, 0, new List<Rect>());
         }
     }
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Windows;
 using cyvoRio;
 using Interop;
 using Translated_Resources.Properties;
@@ -40,9 +42,34 @@ namespace cyvoRio.Tests
         }
 
         [Fact]
+        public void LoadingBringsBackARemovedDesktopWithItsGrids()
+        {
+            NViewGeneralData options = new NViewGeneralData();
+            options.FillGeneralDataFromNview();
+            options.m_bApply = true;
+            options.PerDesktopGridlinesEnabled = true;
+            DesktopData.addDesktop();
+            DesktopData added = Nview.getDesktopData().Last();
+            Nview.SetGrids(added.m_hDesktop, 0, new List<Rect> { new Rect(0, 0, 960, 1080), new Rect(960, 0, 960, 1080) });
+            ProfileCollection profiles = new ProfileCollection();
+            profiles.SaveCurrentProfile("Profile desktops", true, true, true, false);
+            DesktopData.removeDesktop(added.m_hDesktop);
+
+            profiles = new ProfileCollection();
+            profiles.LoadProfile("Profile desktops", true, true);
+            DesktopData restored = Nview.getDesktopData().Single(d => d.strDesktopName == added.strDesktopName);
+            Assert.Equal(2, restored.m_DisplayDataList[0].m_GridData.Count);
+
+            DesktopData.removeDesktop(restored.m_hDesktop);
+            profiles.DeleteProfile("Profile desktops");
+            options.PerDesktopGridlinesEnabled = false;
+        }
+
+        [Fact]
         public void AutoSaveIsListedOnlyWhileOffAndLoadingItSwitchesOn()
         {
-            Assert.True(Nview.GetNviewEnabled());
+            bool wasEnabled = Nview.GetNviewEnabled();
+            Nview.SetNviewEnabled(true);
             Assert.False(Lists(new ProfileCollection(), intl.Auto_Save));
 
             Nview.SetNviewEnabled(false);
@@ -51,6 +78,7 @@ namespace cyvoRio.Tests
 
             profiles.LoadProfile(intl.Auto_Save, true, true);
             Assert.True(Nview.GetNviewEnabled());
+            Nview.SetNviewEnabled(wasEnabled);
         }
 
         [Fact]
