@@ -22,8 +22,8 @@ namespace cyvoRio
         private System.Threading.Mutex oneInstanceMutex;
 
         /// <summary>
-        /// Shows the exception message, plus the inner exception's message when there is one, over
-        /// the main window.
+        /// Shows the exception message, plus the inner exception's message when there is one, in a
+        /// box that needs no main window.
         /// </summary>
         private void Application_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
@@ -38,8 +38,8 @@ namespace cyvoRio
             errorMessage += "  ";
             if (e.Exception.InnerException != null)
                 errorMessage += e.Exception.InnerException.Message;
-            MessageBox.Show(errorMessage, "Exception Caught", MessageBoxButton.OK,
-                            MessageBoxImage.Error, Application.Current.MainWindow);
+            System.Windows.MessageBox.Show(errorMessage, "Exception Caught", MessageBoxButton.OK,
+                            MessageBoxImage.Error);
             // Left unhandled after the message, so default handling still applies and the app
             // terminates.
             e.Handled = false;
@@ -47,7 +47,7 @@ namespace cyvoRio
 
         /// <summary>
         /// A recognised error code as the first argument shows that error and calls Shutdown. Other
-        /// arguments are ignored.
+        /// arguments are ignored. Unless it has shut down, it creates and shows the main window.
         /// </summary>
         private void Application_Startup(object sender, StartupEventArgs e)
         {
@@ -57,18 +57,21 @@ namespace cyvoRio
             {
                 if (e.Args[0] == "profile_load_err_no_file")
                 {
-                    MessageBox.Show(Translated_Resources.Properties.intl.Profile_load_err_no_file, Translated_Resources.Properties.intl.Profile_load_err, null);
+                    System.Windows.MessageBox.Show(Translated_Resources.Properties.intl.Profile_load_err_no_file, Translated_Resources.Properties.intl.Profile_load_err);
                     Shutdown();
+                    return;
                 }
                 else if (e.Args[0] == "profile_load_err_format")
                 {
-                    MessageBox.Show(Translated_Resources.Properties.intl.Profile_load_err_format, Translated_Resources.Properties.intl.Profile_load_err, null);
+                    System.Windows.MessageBox.Show(Translated_Resources.Properties.intl.Profile_load_err_format, Translated_Resources.Properties.intl.Profile_load_err);
                     Shutdown();
+                    return;
                 }
                 else if (e.Args[0] == "HK_err_workspace_rest")
                 {
-                    MessageBox.Show(Translated_Resources.Properties.intl.HK_err_workspace_rest, Translated_Resources.Properties.intl.HK_Error, null);
+                    System.Windows.MessageBox.Show(Translated_Resources.Properties.intl.HK_err_workspace_rest, Translated_Resources.Properties.intl.HK_Error);
                     Shutdown();
+                    return;
                 }
             }
 
@@ -89,7 +92,9 @@ namespace cyvoRio
                 }
                 nativeCalls.SetForegroundWindow(wHandle);
                 Shutdown();
+                return;
             }
+            new MainWindow().Show();
         }
 
         private void App_Activated(object sender, EventArgs e)

@@ -120,7 +120,8 @@ namespace cyvoRio
         /// <summary>
         /// The cache is only updated while the combo box has items. That way the -1 it reports
         /// while its items are being replaced does not overwrite the last real choice, which
-        /// DesktopCombobox_SelectionChanged restores from the cache.
+        /// DesktopCombobox_SelectionChanged restores from the cache. A non-negative desktop index
+        /// is also copied to SelectedDesktopIndex.
         /// </summary>
         private static void DesktopViewIndex_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -128,6 +129,10 @@ namespace cyvoRio
             if (sender.DesktopCombobox.Items.Count > 0)
             {
                 sender.DesktopViewIndexCache = sender.DesktopViewIndex;
+                if (-1 != sender.DesktopViewIndex)
+                {
+                    sender.SelectedDesktopIndex = sender.DesktopViewIndex;
+                }
             }
         }
 

@@ -57,10 +57,12 @@ namespace cyvoRio
             SetImageOfMessageBox(image);
             _messageBox.Owner = owner;
             _messageBox.MessageTitle.Text = caption;
-            // The curtain is shown before the modal loop. Every closing handler must hide it
-            // again.
+            // The curtain is shown before the modal loop and hidden after it. A box closed by its
+            // title bar or Alt+F4 answers Cancel, as Escape does.
             MainWindow.getMainWindow().showCurtain(true);
+            _result = MessageBoxResult.Cancel;
             _messageBox.ShowDialog();
+            MainWindow.getMainWindow().showCurtain(false);
 
             return _result;
         }

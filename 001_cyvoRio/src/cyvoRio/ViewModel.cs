@@ -98,6 +98,11 @@ namespace cyvoRio
                 Profiles = new ProfileCollection();
             }
             GeneralData.NviewEnabled = enabled;
+            // A profile load and the switch change the options too.
+            if ((uint)wParam == Nview.NVIEW_TVMSG_DESKTOP_LIST_CHANGED)
+            {
+                GeneralData.FillGeneralDataFromNview();
+            }
 
             switch ((uint)wParam)
             {

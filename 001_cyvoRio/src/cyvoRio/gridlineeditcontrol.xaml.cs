@@ -991,6 +991,7 @@ namespace cyvoRio
         {
             NViewDisplayData display = (NViewDisplayData)this.DataContext;
             this.ViewModel.removeGridlines(display, DisplayIndex);
+            selectedGridLine = null;
             this.ViewModel.ApplyNviewGridData(display);
 
             Nview.SaveGrids();
@@ -1000,6 +1001,7 @@ namespace cyvoRio
          {
             if (ViewModel.GeneralData.PerDesktopGridlinesEnabled)
             {
+                selectedGridLine = null;
                 // DesktopIndex is captured once in Loaded.
                 foreach (NViewDisplayData display in ViewModel.Desktops.Collection[DesktopIndex].Displays)
                 {
@@ -1027,6 +1029,7 @@ namespace cyvoRio
 
         private void DeleteAllGridlines(object sender, RoutedEventArgs e)
         {
+            selectedGridLine = null;
             foreach (NViewDesktopData desktop in ViewModel.Desktops.Collection)
             {
                 foreach (NViewDisplayData display in desktop.Displays)
