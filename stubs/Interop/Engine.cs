@@ -183,7 +183,7 @@ namespace Interop
 
         private static void OnWinEvent(IntPtr hook, uint eventType, IntPtr hwnd, int idObject, int idChild, uint eventThread, uint eventTime)
         {
-            if (hwnd == IntPtr.Zero || idObject != Native.OBJID_WINDOW || idChild != 0)
+            if (idObject != Native.OBJID_WINDOW || idChild != 0)
             {
                 return;
             }
