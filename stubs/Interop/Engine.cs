@@ -163,7 +163,7 @@ namespace Interop
         /// <summary>
         /// Reports window changes to the registered window while hooked: a new app window shown
         /// enters the table (APP_CREATED), a managed window destroyed leaves it (APP_DESTROYED),
-        /// a move or resize ended, a minimize or restore (APP_MOVED), the foreground (APP_ACTIVATED).
+        /// a move or resize, a minimize or restore, a hide (APP_MOVED), the foreground (APP_ACTIVATED).
         /// </summary>
         internal static void HookWindowEvents(bool hook)
         {
@@ -176,7 +176,9 @@ namespace Interop
             {
                 WinEventHooks.Add(Native.SetWinEventHook(Native.EVENT_SYSTEM_FOREGROUND, Native.EVENT_SYSTEM_MINIMIZEEND,
                                                          IntPtr.Zero, WinEventCallback, 0, 0, Native.WINEVENT_OUTOFCONTEXT));
-                WinEventHooks.Add(Native.SetWinEventHook(Native.EVENT_OBJECT_DESTROY, Native.EVENT_OBJECT_SHOW,
+                WinEventHooks.Add(Native.SetWinEventHook(Native.EVENT_OBJECT_DESTROY, Native.EVENT_OBJECT_HIDE,
+                                                         IntPtr.Zero, WinEventCallback, 0, 0, Native.WINEVENT_OUTOFCONTEXT));
+                WinEventHooks.Add(Native.SetWinEventHook(Native.EVENT_OBJECT_LOCATIONCHANGE, Native.EVENT_OBJECT_LOCATIONCHANGE,
                                                          IntPtr.Zero, WinEventCallback, 0, 0, Native.WINEVENT_OUTOFCONTEXT));
             }
         }
@@ -206,6 +208,8 @@ namespace Interop
                 case Native.EVENT_SYSTEM_MOVESIZEEND:
                 case Native.EVENT_SYSTEM_MINIMIZESTART:
                 case Native.EVENT_SYSTEM_MINIMIZEEND:
+                case Native.EVENT_OBJECT_LOCATIONCHANGE:
+                case Native.EVENT_OBJECT_HIDE:
                     if (managed)
                     {
                         Post(Nview.NVIEW_WM_TWINVIEW_NOTIFY_APP_MOVED, 0, hwnd);
@@ -306,18 +310,22 @@ namespace Interop
         }
 
         /// <summary>
-        /// An app window: visible, with a title, no owner and no tool window.
+        /// An app window: a visible top-level window, not cloaked, with a title, no owner, no tool
+        /// window and not the shell's desktop window.
         /// </summary>
         internal static bool IsAppWindow(IntPtr hwnd)
         {
+            int cloaked;
             return Native.IsWindowVisible(hwnd) && Native.GetWindowTextLength(hwnd) > 0 &&
+                   Native.GetAncestor(hwnd, Native.GA_ROOT) == hwnd && hwnd != Native.GetShellWindow() &&
                    Native.GetWindow(hwnd, Native.GW_OWNER) == IntPtr.Zero &&
-                   (Native.GetWindowLong(hwnd, Native.GWL_EXSTYLE) & (int)Nview.LAYEREDWINEXFLAGS.WS_EX_TOOLWINDOW) == 0;
+                   (Native.GetWindowLong(hwnd, Native.GWL_EXSTYLE) & (int)Nview.LAYEREDWINEXFLAGS.WS_EX_TOOLWINDOW) == 0 &&
+                   (Native.DwmGetWindowAttribute(hwnd, Native.DWMWA_CLOAKED, out cloaked, sizeof(int)) != 0 || cloaked == 0);
         }
 
         /// <summary>
         /// The managed windows, topmost first. Every app window not yet in the table enters it on
-        /// the active desktop; windows that no longer exist leave it. No Win32 call is made where
+        /// the active desktop; windows that no longer exist or are hidden leave it. No Win32 call is made where
         /// there is no window system.
         /// </summary>
         internal static List<ManagedWindow> ZOrder()
@@ -330,7 +338,7 @@ namespace Interop
             Native.EnumWindows((hwnd, lParam) =>
             {
                 ManagedWindow window;
-                if (Windows.TryGetValue(hwnd, out window) ||
+                if ((Windows.TryGetValue(hwnd, out window) && Native.IsWindowVisible(hwnd)) ||
                     (IsAppWindow(hwnd) && (window = TakeWindow(hwnd, ActiveDesktop)) != null))
                 {
                     ordered.Add(window);

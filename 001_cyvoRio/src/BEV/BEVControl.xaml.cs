@@ -244,6 +244,10 @@ namespace BEV
         //block cntrl keys from affecting tab on hold
         private void BEVControl_KeyDown(object sender, KeyEventArgs e)
         {
+            if (e.OriginalSource is TextBox)
+            {
+                return;
+            }
             // Only a single modifier held on its own is blocked. Combinations such as Ctrl+Shift
             // still go through.
             if ((Keyboard.Modifiers == (ModifierKeys.Alt)) ||

@@ -310,6 +310,10 @@ namespace BEV
 
         public void onKeyDown(object sender, KeyEventArgs e)
         {
+            if (e.OriginalSource is TextBox)
+            {
+                return;
+            }
             //Ignore if "Repeat" key was triggered by holding down the key      
             if (e.Key == Key.LeftShift && !e.IsRepeat)
             {
@@ -325,6 +329,10 @@ namespace BEV
 
         public void onKeyUp(object sender, KeyEventArgs e)
         {
+            if (e.OriginalSource is TextBox)
+            {
+                return;
+            }
             // Works only after a LeftShift press has created a switcher. Releasing S cycles to the
             // next window, and releasing LeftShift brings the chosen window to top.
             if (switcher != null && (Desktop)MyDesktopsListBox.SelectedItem != null)
