@@ -146,6 +146,7 @@ namespace BEV
 
         private void BEVControl_Unloaded(object sender, RoutedEventArgs e)
         {
+            cyvoRio.MainWindow.getMainWindow().ViewModel.GeneralData.PropertyChanged -= OnPropertyChanged;
             hide();
         }
 

@@ -589,7 +589,7 @@ namespace BEV
 
                 // Compute bounding rectangle of all monitors for desktop Rectangle
 
-                Rect desktopRectangle = new Rect();
+                Rect desktopRectangle = Rect.Empty;
                 foreach (DisplayData displayData in data.m_DisplayDataList)
                     desktopRectangle.Union(displayData.m_Rect);
 
@@ -970,7 +970,7 @@ namespace BEV
                         toolType = ToolType.template1x3,
                         itemName = "1x3",
                         row = 1,
-                        col = 2,
+                        col = 3,
                         itemIcon = "/Resources/template1by3.bmp",
                     });
                     drawingTools.Add(new DrawingTool

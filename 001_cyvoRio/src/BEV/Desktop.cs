@@ -374,7 +374,7 @@ namespace BEV
             get { return showMenu; }
             set
             {
-                showMenu = !showMenu;
+                showMenu = value;
                 OnPropertyChanged("ShowMenu");
             }
         }

@@ -153,20 +153,21 @@ namespace BEV
                 }
             }
 
-            // This subscription and the window SizeChanged handler are never removed in Unloaded,
-            // so each load adds another handler.
+            // This subscription and the window SizeChanged handler are removed again in Unloaded.
             BEVModel.Instance.PropertyChanged += onDesktopPosChanged;
             // Runs after the scroll viewer is found so that the translation has a target.
             alignTopLayerControls();
         }
 
         /// <summary>
-        /// Only the overlay controls are detached from their canvases; the model and window event
-        /// handlers stay attached.
+        /// The overlay controls are detached from their canvases, and the model and window event
+        /// handlers are removed.
         /// </summary>
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
             //clean up
+            MainWindow.getMainWindow().SizeChanged -= Window_SizeChanged;
+            BEVModel.Instance.PropertyChanged -= onDesktopPosChanged;
             if ((m_TopLayerControl != null) && (BEVControl.topWindow != null))
             {
                 (BEVControl.topWindow.Content as Canvas).Children.Remove(m_TopLayerControl);

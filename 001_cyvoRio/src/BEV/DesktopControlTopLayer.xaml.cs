@@ -21,13 +21,19 @@ namespace BEV
         public DesktopControlTopLayer()
         {
             InitializeComponent();
+            timer.Tick += OnTimedEvent;
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             m_Desktop = (Desktop)this.DataContext;
-            // This handler is never detached, so the desktop keeps a reference to this overlay.
+            // This handler is detached again in Unloaded.
             m_Desktop.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(m_Desktop_PropertyChanged);
+        }
+
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            m_Desktop.PropertyChanged -= m_Desktop_PropertyChanged;
         }
 
         private void MenuItem_Click(object sender, RoutedEventArgs e)
@@ -56,9 +62,6 @@ namespace BEV
         {
             // Display for 2 second.
             timer.Interval = new TimeSpan(0, 0, 2);
-            // A Tick handler is added on every Identify click, so repeated clicks stack handlers;
-            // Stop in the first handler ends all of them together.
-            timer.Tick += OnTimedEvent;
             timer.Start();
             LabelVisibility = System.Windows.Visibility.Visible;
            

@@ -345,6 +345,7 @@ namespace BEV
                 if (e.Key == Key.LeftShift)
                 {
                     switcher.moveWindowToTop();
+                    switcher = null;
                 }
             }
         }
@@ -360,9 +361,10 @@ namespace BEV
                 if (((Desktop)currentDesktop).DesktopHandle==handle)
                     {
                         MyDesktopsListBox.SelectedItem = currentDesktop;
-                        return;
+                        break;
                     }
             }
+            bInternalDesktopSelection = false;
         }
 
         public void ListBoxItem_MouseDoubleClick(object sender, MouseButtonEventArgs e)
@@ -376,6 +378,7 @@ namespace BEV
                 ListBoxItem myListboxItem = (ListBoxItem)sender;
                 bInternalDesktopSelection = true;
                 myListboxItem.IsSelected = true;
+                bInternalDesktopSelection = false;
             }
         }
 

@@ -65,11 +65,15 @@ namespace BEV
             {
                 return 1;
             }
-            return -1;
+            if( first.Z < second.Z)
+            {
+                return -1;
+            }
+            return 0;
         }
 
         /// <summary>
-        /// Orders minimized windows first, then ascending Z. Equal entries never return 0.
+        /// Orders minimized windows first, then ascending Z. Equal entries return 0.
         /// </summary>
         public static int zSort(WindowViewModel first, WindowViewModel second)
         {
@@ -88,7 +92,11 @@ namespace BEV
             {
                 return 1;
             }
-            return -1;
+            if( first.Z < second.Z)
+            {
+                return -1;
+            }
+            return 0;
         }
 
         // per-monitor window listing

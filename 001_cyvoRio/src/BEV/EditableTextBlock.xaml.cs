@@ -82,7 +82,7 @@ namespace BEV
                 //textbox text  = current text
                 //text although being the real one keeps updating until User clicks enter or outSid window
                 //that's why text is textBox current state text - textbox before only used editable text  
-                editedText = Text;
+                editedText = Text ?? "";
                 
                 // Handle text selection
                 __textbox.Focus();

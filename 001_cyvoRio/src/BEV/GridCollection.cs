@@ -263,7 +263,7 @@ namespace BEV
             initRectsCollection(rects);
             initLinesCollection(rects);
             dump();
-
+            Interop.Nview.SetGrids(this.ParentDisplay.ParentDesktop.DesktopHandle, this.ParentDisplay.DisplayIdx, rects);
         }
 
         private List<Rect> createTemplateRects(Rect rect, int rows, int columns)
@@ -294,7 +294,7 @@ namespace BEV
 
         private void deleteConnectedVLines(double Y)
         {
-            for (int i = m_VertLines.Count-1; i >= 0; i--)
+            for (int i = m_VertLines.Count-1; i >= 0; i = Math.Min(i, m_VertLines.Count) - 1)
             {
                 LineData line = m_VertLines[i];
                 if (line.Y1 == Y || line.Y2 == Y)
@@ -307,7 +307,7 @@ namespace BEV
 
         private void deleteConnectedHLines(double X)
         {
-            for (int i = m_HorizonLines.Count-1; i >= 0; i--)
+            for (int i = m_HorizonLines.Count-1; i >= 0; i = Math.Min(i, m_HorizonLines.Count) - 1)
             {
                 LineData line = m_HorizonLines[i];
                 if (line.X1 == X || line.X2 == X)

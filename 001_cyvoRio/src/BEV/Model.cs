@@ -256,6 +256,7 @@ namespace BEV
 
                 if (found) break;
 
+                this.currentWindowIdx = 0;
                 this.currentAltTabDisplay++;
             }
             // When the current item is on no display, the display index falls back to the first

@@ -97,17 +97,15 @@ namespace cyvoRio
                 // scale to 0 anyway.
                 if (originX != 0 && monitorW > 0 && gap != 0 && deskW > 0 && displayRes != 0)
                 {
-                    scale1 = monitorW / gap;
-
                     if (values.Count() == 6 && values[5] is Thickness)
                     {
                         Thickness margin = (Thickness)values[5];
-                        // scale1 is already computed here, so only the Top and Bottom margins
-                        // affect the result, through scale2.
+                        // The margins are taken off before either ratio is computed.
                         monitorW -= margin.Left + margin.Right;
                         deskW -= margin.Top + margin.Bottom;
                     }
 
+                    scale1 = monitorW / gap;
                     scale2 = deskW / displayRes;
                     scaleFactor = scale1 < scale2 ? scale1 : scale2;
                     return originX * scaleFactor;

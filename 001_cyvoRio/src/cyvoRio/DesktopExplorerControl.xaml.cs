@@ -261,6 +261,10 @@ namespace cyvoRio
         public void DesktopExplorerControl_Unloaded(object sender, RoutedEventArgs e)
         {
             MainWindow.getMainWindow().ViewModel.AutoWindowUpdates = false;
+            if (getDesktopCollection() != null)
+            {
+                getDesktopCollection().Collection.CollectionChanged -= this.DesktopExplorerControl_CollectionChanged;
+            }
         }
 
         /// <summary>

@@ -64,6 +64,7 @@ namespace cyvoRio
             Marshal.StructureToPtr(dbcDevIfc, pDbcDevIfc, true);
 
             RegisterDeviceNotification(hWnd, pDbcDevIfc, registerType);
+            Marshal.FreeHGlobal(pDbcDevIfc);
         }
 
         public static void OnDeviceChange(IntPtr hWnd, IntPtr wParam, IntPtr lParam)

@@ -109,7 +109,7 @@ namespace cyvoRio
       uint newHotkey = (((uint)KeyInterop.VirtualKeyFromKey(key)) << 16) | ((uint)Keyboard.Modifiers);
 
       // Check if hotkey already exists!
-      if (this.CommandList.Where(x => x.hotkey == newHotkey).FirstOrDefault() != null)
+      if (this.CommandList.Where(x => x.hotkey == newHotkey && x != this.EditHotkeyCommand).FirstOrDefault() != null)
       {
         // Hot key already exists in list:
         item.hotkeyString = HotkeyCommand.hotkeyToString(key, Keyboard.Modifiers) + " " + Translated_Resources.Properties.intl.HK_Warn2;

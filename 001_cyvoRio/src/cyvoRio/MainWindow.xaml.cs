@@ -474,18 +474,20 @@ namespace cyvoRio
                 {
                     Height = maxHeight;
                 }
-                // When the window already fills the work area, Left stays 0. Otherwise half of the
-                // spare space is used, so the window is centred.
+                // When the window already fills the work area, it starts at the work area's edge.
+                // Otherwise half of the spare space is used, so the window is centred.
                 Left = maxWidth - Width;
                 if (Left > 0)
                 {
                     Left = Left / 2.0;
                 }
+                Left += SystemParameters.WorkArea.Left;
                 Top = maxHeight - Height;
                 if (Top > 0)
                 {
                     Top = Top / 2.0;
                 }
+                Top += SystemParameters.WorkArea.Top;
             }
         }
 
@@ -505,20 +507,19 @@ namespace cyvoRio
 
                 Process testProc = new System.Diagnostics.Process() { StartInfo = si };
 
-                testProc.Start();
-                testProc.BeginOutputReadLine();
-
-
-                // The handler is attached only after BeginOutputReadLine, so lines that arrive
-                // before it is attached are not collected. WaitForExit with no timeout blocks the
-                // calling thread until the child process ends. Any failure to start or read the
-                // process turns the result into "unknown".
+                // The handler is attached before BeginOutputReadLine, so no line is missed.
+                // WaitForExit with no timeout blocks the calling thread until the child process
+                // ends. Any failure to start or read the process turns the result into "unknown".
                 testProc.OutputDataReceived += new DataReceivedEventHandler((senderO, dataEvent) =>
                 {
                     output += dataEvent.Data;
                 });
 
+                testProc.Start();
+                testProc.BeginOutputReadLine();
+
                 testProc.WaitForExit();
+                testProc.Dispose();
                 
             }
             catch (Exception)
@@ -855,6 +856,8 @@ namespace cyvoRio
                 progress_bar.Visibility = Visibility.Hidden;
                 progress_text.Visibility = Visibility.Hidden;
                 getMainWindow().IsHitTestVisible = true;
+                setEnableButtonActive(!ViewModel.GeneralData.NviewEnabled);
+                getMainWindow().Topmost = false;
             }
         }
 #endregion

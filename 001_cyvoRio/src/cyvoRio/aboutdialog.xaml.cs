@@ -42,7 +42,7 @@ namespace cyvoRio
 
         private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
-            WindowsIdentity.GetCurrent();
+            WindowsIdentity.GetCurrent().Dispose();
             try
             {
                 // Shell-open first, with the browser executable as fallback. Handled stops WPF

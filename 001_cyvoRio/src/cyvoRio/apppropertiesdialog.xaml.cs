@@ -33,8 +33,8 @@ namespace cyvoRio
         private void AppPropertiesDialog_Loaded(object sender, RoutedEventArgs e)
         {
             WindowData allData = DataContext as WindowData;
-            // Both fields hold the value at load and are never reassigned. The change checks below
-            // therefore fire only when the text was edited.
+            // Both fields hold the value at load. Launch moves TestAppParameters to the parameters it
+            // saved, so Cancel knows to save the original text back.
             OriginalAppParameters = TestAppParameters = allData.AppParameters;
 
             // Auto-save profiles can be neither launched nor edited.
@@ -75,6 +75,7 @@ namespace cyvoRio
             {
                 // Edits are saved before launching so the launch uses the new parameters.
                 this.ViewModel.Profiles.UpdateProfileData(allData.ProfileName, allData.ExclusiveAppName, allData.AppParameters);
+                TestAppParameters = allData.AppParameters;
             }
             this.ViewModel.Profiles.LoadProfileApp(allData.ProfileName, allData.ExclusiveAppName);
         }
@@ -109,7 +110,7 @@ namespace cyvoRio
         private void Cancel_Click(object sender, RoutedEventArgs e)
         {
             WindowData allData = DataContext as WindowData;
-            if (allData.AppParameters != OriginalAppParameters)
+            if (allData.AppParameters != OriginalAppParameters || TestAppParameters != OriginalAppParameters)
             {
                 allData.AppParameters = OriginalAppParameters;
                 this.ViewModel.Profiles.UpdateProfileData(allData.ProfileName, allData.ExclusiveAppName, allData.AppParameters);

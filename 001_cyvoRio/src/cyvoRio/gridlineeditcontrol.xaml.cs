@@ -177,9 +177,8 @@ namespace cyvoRio
                     // Lines, are the children of the items panel Canvas. Raising the selected one
                     // keeps it above crossing lines.
                     Panel.SetZIndex(getParentContentPresenter(selectedGridLine), 0);
-                    // A local Stroke value replaces the GridlinesColor binding on this line from
-                    // then on.
-                    selectedGridLine.Stroke = new SolidColorBrush(Colors.Black);
+                    // Clearing the local Stroke value gives the line its GridlinesColor binding back.
+                    selectedGridLine.ClearValue(Shape.StrokeProperty);
                 }
                 selectedGridLine = gridLine;
 
