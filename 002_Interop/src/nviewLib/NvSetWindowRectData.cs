@@ -6,8 +6,8 @@ namespace nviewLib
     /// Size forces 40 marshaled bytes, though the one field covers only 8.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Size = 40)]
-    internal struct NvSetWidnowRectData
+    internal struct NvSetWindowRectData
     {
-        private long uv;
+        private long alignment;
     }
 }
