@@ -262,7 +262,7 @@ namespace BEV
             // selection.
             foreach (Desktop d in this.desktopList)
             {
-                bool bContinue = false;
+                bool bFoundOnDesktop = false;
 
                 foreach (WindowViewModel w in d.Windows)
                 {
@@ -272,11 +272,11 @@ namespace BEV
                         d.moveWindowToTop(w, moveActualWindow); // Move selected window to top of desktop and tell nView to activate it
 
                         bFound = true;
-                        bContinue = true;
+                        bFoundOnDesktop = true;
                         break;
                     }
                 }
-                if (!bContinue)
+                if (!bFoundOnDesktop)
                 {
                     d.WindowsView.MoveCurrentTo(null); // deselect items that went off the desktop
                 }
@@ -549,7 +549,7 @@ namespace BEV
         }
         public int CurrentDesktopIdx { get; set; }
 
-        public Display CurrrentDisplay { get; set; }
+        public Display CurrentDisplay { get; set; }
 
         private cyvoRio.ViewModel ViewModel
         {
@@ -636,7 +636,7 @@ namespace BEV
                         Vector start = new Vector(monitorData.m_Rect.X, monitorData.m_Rect.Y);  // start of nView grid pattern
                         start.X -= desktopRectangle.X;
                         start.Y -= desktopRectangle.Y;
-                        Size displayRect = new Size(monitorRect.Width, monitorRect.Height);  // Display size in pixels
+                        Size displaySize = new Size(monitorRect.Width, monitorRect.Height);  // Display size in pixels
                         List<Rect> nViewGrid = new List<Rect>();
                         foreach (GridData g in monitorData.m_GridData)
                         {
@@ -645,7 +645,7 @@ namespace BEV
 
                         display.Grids = new GridCollection();
 
-                        display.Grids.init(display, (Vector)desktopRectangle.TopLeft, start, nViewGrid, displayRect); // Add gridlines to display (in pixels)
+                        display.Grids.init(display, (Vector)desktopRectangle.TopLeft, start, nViewGrid, displaySize); // Add gridlines to display (in pixels)
 
                     }
                     else

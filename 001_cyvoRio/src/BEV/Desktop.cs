@@ -136,7 +136,7 @@ namespace BEV
         /// <summary>
         /// Stores a shallow copy, so the caller's view model keeps its own Z and position.
         /// </summary>
-        public void AddWindow(WindowViewModel windowVM, bool bOffest = true, bool bSelect = false, bool forceAddIfMinimized = false)
+        public void AddWindow(WindowViewModel windowVM, bool bOffset = true, bool bSelect = false, bool forceAddIfMinimized = false)
         {
             if (windowVM.IsMinimized && !forceAddIfMinimized)
             {
@@ -148,7 +148,7 @@ namespace BEV
             // e.g. 3 windows and incoming Z 1 gives Z 3.
             winVM.Z = Windows.Count > windowVM.Z ? Windows.Count : winVM.Z;
 
-            if (bOffest)
+            if (bOffset)
             {
                 // Subtracting the desktop origin gives desktop-relative coordinates; pass false
                 // when the rectangle is already relative.
@@ -322,32 +322,32 @@ namespace BEV
 
             foreach (Display disp in _displays)
             {
-                Rect intersection2;
-                double intersectionArea2 = 0;
+                Rect intersection;
+                double intersectionArea = 0;
 
-                intersection2 = disp.Rectangle;
-                intersection2.Intersect(windowViewModel.RestoredOrMaxedRect);
-                if (intersection2.IsEmpty == false)
+                intersection = disp.Rectangle;
+                intersection.Intersect(windowViewModel.RestoredOrMaxedRect);
+                if (intersection.IsEmpty == false)
                 {
-                    intersectionArea2 = intersection2.Width * intersection2.Height;
+                    intersectionArea = intersection.Width * intersection.Height;
                 }
 
                 // An edge-only touch gives an empty-area but non-empty intersection, which also
                 // falls back to restoreRect.
-                if (0 == intersectionArea2)
+                if (0 == intersectionArea)
                 {
-                    intersection2 = disp.Rectangle;
-                    intersection2.Intersect(windowViewModel.restoreRect);
-                    if (intersection2.IsEmpty == true)
+                    intersection = disp.Rectangle;
+                    intersection.Intersect(windowViewModel.restoreRect);
+                    if (intersection.IsEmpty == true)
                     {
                         continue;
                     }
-                    intersectionArea2 = intersection2.Width * intersection2.Height;
+                    intersectionArea = intersection.Width * intersection.Height;
                 }
 
-                if (intersectionArea2 > maxOverlapArea)
+                if (intersectionArea > maxOverlapArea)
                 {
-                    maxOverlapArea = intersectionArea2;
+                    maxOverlapArea = intersectionArea;
                     maxOverlapDisplay = disp;
                 }
             }

@@ -284,7 +284,7 @@ namespace BEV
         {
             Rectangle myRect = (Rectangle)sender;
             Display myDisplay = (Display)myRect.DataContext;
-            BEVModel.Instance.CurrrentDisplay = myDisplay;
+            BEVModel.Instance.CurrentDisplay = myDisplay;
         }
     }
 }

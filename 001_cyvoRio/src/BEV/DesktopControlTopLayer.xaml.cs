@@ -76,14 +76,14 @@ namespace BEV
         #region Dependency Property Visibility
 
         // Using a DependencyProperty as the backing store for LabelVisibility.  This enables animation, styling, binding, etc...
-        public static readonly DependencyProperty VisProperty =
+        public static readonly DependencyProperty LabelVisibilityProperty =
             DependencyProperty.Register("LabelVisibility", typeof(Visibility), typeof(DesktopControlTopLayer),
             new PropertyMetadata(Visibility.Hidden));
 
         public System.Windows.Visibility LabelVisibility
         {
-            get { return (Visibility)GetValue(VisProperty); }
-            set { SetValue(VisProperty, value); }
+            get { return (Visibility)GetValue(LabelVisibilityProperty); }
+            set { SetValue(LabelVisibilityProperty, value); }
         }
 
         #endregion

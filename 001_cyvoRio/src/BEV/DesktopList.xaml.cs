@@ -109,12 +109,12 @@ namespace BEV
         public void MyDesktopsListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             //determine whether to show desktops Vertically or Horizontally
-            double dDesktopAspectRatio, dDisplayAspectRatio;
+            double dHeightRatio, dWidthRatio;
             // Needs at least one desktop with at least one display. Example: display 1920x1080,
             // bounds 3840x1080 gives 0.5 and 1.0, and 1.0 < 0.5 is false, so the list is vertical.
-            dDisplayAspectRatio = BEVModel.Instance.DesktopList[0].Displays[0].Rectangle.Width / BEVModel.Instance.DesktopList[0].Bounds.Width;
-            dDesktopAspectRatio = BEVModel.Instance.DesktopList[0].Displays[0].Rectangle.Height / BEVModel.Instance.DesktopList[0].Bounds.Height;
-            BEVModel.Instance.HorizontalList = dDesktopAspectRatio < dDisplayAspectRatio;
+            dWidthRatio = BEVModel.Instance.DesktopList[0].Displays[0].Rectangle.Width / BEVModel.Instance.DesktopList[0].Bounds.Width;
+            dHeightRatio = BEVModel.Instance.DesktopList[0].Displays[0].Rectangle.Height / BEVModel.Instance.DesktopList[0].Bounds.Height;
+            BEVModel.Instance.HorizontalList = dHeightRatio < dWidthRatio;
 
             // The style is applied before the IsLoaded check, so the orientation is set even
             // before the list is shown.
@@ -219,10 +219,10 @@ namespace BEV
                                 // The wheel scrolls horizontally at half the delta. Delta +120
                                 // moves 60 units left. The event is only handled when there is
                                 // room to scroll.
-                                var width = myScrollViewer.HorizontalOffset;
-                                width -= e.Delta / 2;
+                                var horizontalOffset = myScrollViewer.HorizontalOffset;
+                                horizontalOffset -= e.Delta / 2;
 
-                                myScrollViewer.ScrollToHorizontalOffset(width);
+                                myScrollViewer.ScrollToHorizontalOffset(horizontalOffset);
                                 e.Handled = true;
 
                             }

@@ -11,7 +11,7 @@ namespace BEV
     {
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            double myScreenWidth = 100;
+            double textWidth = 100;
 
             // Control width;
             if (values[0] is double && values[1] is Desktop)
@@ -22,17 +22,17 @@ namespace BEV
                 {
                     // Example: 0.1 * 1920 - 20 = 172. With 0.01, the result -0.8 is raised to 30.
                     // The vertical branch has no minimum.
-                    myScreenWidth = ((double)values[0] * (double)desktop.Bounds.Width) - 20;
-                    myScreenWidth = myScreenWidth < 30 ? 30 : myScreenWidth;
+                    textWidth = ((double)values[0] * (double)desktop.Bounds.Width) - 20;
+                    textWidth = textWidth < 30 ? 30 : textWidth;
                 }
                 else
                 {
-                    myScreenWidth = (BEVModel.Instance.ScaleToFitA * (double)desktop.Bounds.Width) - 20;
+                    textWidth = (BEVModel.Instance.ScaleToFitA * (double)desktop.Bounds.Width) - 20;
                 }
             }
 
 
-            return myScreenWidth;
+            return textWidth;
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)

@@ -19,9 +19,9 @@ namespace BEV
         public DisplayOverlapTest(ObservableCollection<Display> displays, Rect r)
         {
             double percentage;
-            double monitorArea;
+            double rectArea;
 
-            monitorArea = r.Width * r.Height;
+            rectArea = r.Width * r.Height;
             foreach( Display disp in displays)
             {
                 if( disp.Rectangle.IntersectsWith(r))
@@ -31,7 +31,7 @@ namespace BEV
                     //find full rect overlap area
                     intersection.Intersect(disp.Rectangle);
                     // E.g. r 200x100 overlapping a display by 150x100 gives 0.75.
-                    percentage = (intersection.Width * intersection.Height) / monitorArea;
+                    percentage = (intersection.Width * intersection.Height) / rectArea;
                     if( percentage > maxOverlapPercentage)
                     {
                         maxOverlapPercentage = percentage;
@@ -47,7 +47,7 @@ namespace BEV
                     {
                         intersection = r;
                         intersection.Intersect(disp.WorkRectangle);
-                        percentage = (intersection.Width * intersection.Height) / monitorArea;
+                        percentage = (intersection.Width * intersection.Height) / rectArea;
                         totalWorkRectOverlapPercentage += percentage;
                     }                    
                 }

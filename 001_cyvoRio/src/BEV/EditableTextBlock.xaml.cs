@@ -104,7 +104,7 @@ namespace BEV
         private void UpdateText()
         {
             //to avoid double prrssing Entere update when there 's something 
-            //TrimEnd-Remove all whitespace at the end of the str after a user edited and handle a lot of an exception that "" is assigned to cueutGetch.DesktopName
+            //TrimEnd-Remove all whitespace at the end of the str after a user edited and handle a lot of an exception that "" is assigned to the desktop name
             string trimmedtext = editedText.TrimEnd();
             // Trailing whitespace is trimmed, and leading whitespace is kept. "Work  " commits
             // "Work". Empty or whitespace-only input never replaces Text, and unchanged text is

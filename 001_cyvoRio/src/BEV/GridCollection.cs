@@ -243,8 +243,8 @@ namespace BEV
 
             // half gives the narrow column W/2, otherwise W/3. For W 1920 the narrow column is 640
             // wide, split into two stacked halves, and the wide cell is 1280.
-            double cW = half ? 2.0 : 3.0;
-            double columnWidth = DisplaySize.Width / cW;
+            double columnDivisor = half ? 2.0 : 3.0;
+            double columnWidth = DisplaySize.Width / columnDivisor;
             double cH = DisplaySize.Height / 2;
 
             if (left)
@@ -363,7 +363,7 @@ namespace BEV
             Rect displayRect = new Rect() {X= 0, Y=0, Width = DisplaySize.Width, Height = DisplaySize.Height};
             
             // Pulls an end lying outside the display back onto the display border.
-            newLine.union(displayRect);
+            newLine.clipTo(displayRect);
 
             try 
             {
@@ -732,7 +732,7 @@ namespace BEV
             return newList;
         }
 
-        //helper inserts vertical line; see inserHLine above
+        //helper inserts vertical line; see insertHLine above
         private List<LineData> insertVLine(LineData newVLine)
         {
             bool exit = false;

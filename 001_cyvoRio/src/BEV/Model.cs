@@ -202,7 +202,7 @@ namespace BEV
 
         //applied display rectangle (grid field bounds) to possibly cut edge lines for well-formed grid rectangles.
         //may not be sufficient for some highly crafted grid configurations
-        internal void union(Rect rect)
+        internal void clipTo(Rect rect)
         {
             // Only an end lying outside rect is pulled to the border. A line with both ends
             // outside is left as it is.

@@ -508,7 +508,7 @@ namespace BEV
                                                                             ref dragData.transparentBorderTop,
                                                                             ref dragData.transparentBorderRight,
                                                                             ref dragData.transparentBorderBottom);
-                    DataObject dragData2 = new DataObject("myFormat", dragData);
+                    DataObject dataObject = new DataObject("myFormat", dragData);
                     
                     // For original layout reference in DND time
                     BEVControl.RefRectangle.Visibility = System.Windows.Visibility.Visible;
@@ -519,7 +519,7 @@ namespace BEV
                     // to the pointer movement.
                     ptStartScrollOffset = getScrollOffset();
                     rect.GiveFeedback += giveFeedbackhandler;
-                    DragDrop.DoDragDrop(rect, dragData2, DragDropEffects.All);
+                    DragDrop.DoDragDrop(rect, dataObject, DragDropEffects.All);
 
                     mouseDownOnRectangle = false;
                     rect.ReleaseMouseCapture();
@@ -761,12 +761,12 @@ namespace BEV
             WindowViewModel window = getWindow(sender);
             if (window != null && nUtils.nativeCalls.IsWindowEnabled(window.hwnd) != 0x0)
             {
-                Display displayer = m_Desktop.getDisplayByOverlap(window);
-                if (displayer != null)
+                Display display = m_Desktop.getDisplayByOverlap(window);
+                if (display != null)
                 {
                     Vector desktopTopLeft = new Vector(m_Desktop.Bounds.X,
                                                        m_Desktop.Bounds.Y);
-                    window.maxToDisplay(displayer.DisplayIdx, displayer.WorkRectangle);
+                    window.maxToDisplay(display.DisplayIdx, display.WorkRectangle);
                 }
             }
         }
@@ -789,11 +789,11 @@ namespace BEV
                 WindowViewModel window = getWindow(sender);
                 if (window != null)
                 {
-                    Display displayer = m_Desktop.getDisplayByOverlap(window);
-                    if (displayer != null)
+                    Display display = m_Desktop.getDisplayByOverlap(window);
+                    if (display != null)
                     {
                         Rect monitorRect = new Rect();
-                        monitorRect = displayer.WorkRectangle;
+                        monitorRect = display.WorkRectangle;
                         string tagStr = (sender as MenuItem).Tag as string;
                         // Halving first and then setting X to Right gives the right half: a work
                         // area at X 0, width 1920 becomes width 960 at X 960. Bottom uses the same
