@@ -155,7 +155,7 @@ namespace cyvoRio
 
         void AppList_SelectionChanged(object sender, SelectionChangedEventArgs args)
         {
-            ListBox selectedtItems = sender as ListBox;
+            ListBox appListBox = sender as ListBox;
 
             // get the reference to the desktop appwindow items
             ItemsControl displayAppwindowItems;
@@ -173,9 +173,9 @@ namespace cyvoRio
             this.selectedAppIndex = displayAppwindowItems.Items.Count;
             // Example with 3 items: list index 0 maps to item 2 and list index 2 to item 0. No
             // selection (-1) or an out-of-range index keeps the count, which shows every window.
-            if (selectedtItems.SelectedIndex >= 0 && selectedtItems.SelectedIndex < displayAppwindowItems.Items.Count)
+            if (appListBox.SelectedIndex >= 0 && appListBox.SelectedIndex < displayAppwindowItems.Items.Count)
             {
-                this.selectedAppIndex = displayAppwindowItems.Items.Count - 1 - selectedtItems.SelectedIndex;
+                this.selectedAppIndex = displayAppwindowItems.Items.Count - 1 - appListBox.SelectedIndex;
             }
 
             // Traverse the appwindow items and hide all the app windows except the selected one

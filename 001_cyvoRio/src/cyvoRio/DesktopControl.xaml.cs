@@ -87,28 +87,28 @@ namespace cyvoRio
                 (values[3] is Double) &&
                 (values[4] is Int32 || values[4] is Double))
             {
-                Double scaleFactor, originX, monitorW, scale1, scale2;
-                originX = System.Convert.ToDouble(values[0]);
-                monitorW = (Double)values[1];
-                double gap = System.Convert.ToDouble(values[2]);
-                double deskW = (Double)values[3];
-                double displayRes = System.Convert.ToDouble(values[4]);
+                Double scaleFactor, sourceValue, targetWidth, scale1, scale2;
+                sourceValue = System.Convert.ToDouble(values[0]);
+                targetWidth = (Double)values[1];
+                double sourceWidth = System.Convert.ToDouble(values[2]);
+                double targetHeight = (Double)values[3];
+                double sourceHeight = System.Convert.ToDouble(values[4]);
                 // A zero divisor or a non-positive size skips scaling. A zero coordinate would
                 // scale to 0 anyway.
-                if (originX != 0 && monitorW > 0 && gap != 0 && deskW > 0 && displayRes != 0)
+                if (sourceValue != 0 && targetWidth > 0 && sourceWidth != 0 && targetHeight > 0 && sourceHeight != 0)
                 {
                     if (values.Count() == 6 && values[5] is Thickness)
                     {
                         Thickness margin = (Thickness)values[5];
                         // The margins are taken off before either ratio is computed.
-                        monitorW -= margin.Left + margin.Right;
-                        deskW -= margin.Top + margin.Bottom;
+                        targetWidth -= margin.Left + margin.Right;
+                        targetHeight -= margin.Top + margin.Bottom;
                     }
 
-                    scale1 = monitorW / gap;
-                    scale2 = deskW / displayRes;
+                    scale1 = targetWidth / sourceWidth;
+                    scale2 = targetHeight / sourceHeight;
                     scaleFactor = scale1 < scale2 ? scale1 : scale2;
-                    return originX * scaleFactor;
+                    return sourceValue * scaleFactor;
                 }
             }
 
@@ -146,38 +146,38 @@ namespace cyvoRio
                 (values[4] is Double) &&
                 (values[5] is Int32 || values[5] is Double))
             {
-                Double margin1 = System.Convert.ToDouble(values[0]);
-                Double margin2 = System.Convert.ToDouble(values[1]);
-                Double monitorW = (Double)values[2];
-                double gap = System.Convert.ToDouble(values[3]);
-                Double deskW = (Double)values[4];
-                double displayRes = System.Convert.ToDouble(values[5]);                       
+                Double sourceX = System.Convert.ToDouble(values[0]);
+                Double sourceY = System.Convert.ToDouble(values[1]);
+                Double targetWidth = (Double)values[2];
+                double sourceWidth = System.Convert.ToDouble(values[3]);
+                Double targetHeight = (Double)values[4];
+                double sourceHeight = System.Convert.ToDouble(values[5]);                       
                                
 
-                if (monitorW > 0 && gap != 0 && deskW > 0 && displayRes != 0 )
+                if (targetWidth > 0 && sourceWidth != 0 && targetHeight > 0 && sourceHeight != 0 )
                 {
-                    Double scale1 = monitorW/gap;
-                    Double scale2 = deskW/displayRes;
+                    Double scale1 = targetWidth/sourceWidth;
+                    Double scale2 = targetHeight/sourceHeight;
                     
                     // the scalefactor used is the smaller value of two  scales
                     Double scaleFactor = scale1 < scale2 ? scale1 : scale2;
 
-                    Double marginLeft  = margin1 * scaleFactor;
-                    Double marginTop = margin2 * scaleFactor;
+                    Double marginLeft  = sourceX * scaleFactor;
+                    Double marginTop = sourceY * scaleFactor;
                     if (scale1 < scale2)
                     {
                         // Desktop view center must be scaled down
-                        Double deskwScaledDiff = (displayRes * scale2 - displayRes * scale1) / 2.0;
-                        // For example, displayRes 1200 with scale2 0.25 and scale1 0.2 gives (300
+                        Double heightScaledDiff = (sourceHeight * scale2 - sourceHeight * scale1) / 2.0;
+                        // For example, sourceHeight 1200 with scale2 0.25 and scale1 0.2 gives (300
                         // - 240) / 2 = 30 added to the top.
-                        marginTop = marginTop + deskwScaledDiff;
+                        marginTop = marginTop + heightScaledDiff;
                         
                     }
                     else if (scale1 > scale2)
                     {
                         // Monitor layout center must be scaled down
-                        Double gapScaledDiff = (gap * scale1 - gap * scale2) / 2.0;
-                        marginLeft = marginLeft + gapScaledDiff;  
+                        Double widthScaledDiff = (sourceWidth * scale1 - sourceWidth * scale2) / 2.0;
+                        marginLeft = marginLeft + widthScaledDiff;  
                     }
 
                     Thickness newmargin = new Thickness(marginLeft, marginTop, 0, 0) ;

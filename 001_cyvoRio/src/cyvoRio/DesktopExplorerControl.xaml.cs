@@ -227,16 +227,16 @@ namespace cyvoRio
         {
             if (this.DataContext is DesktopCollection)
             {
-                DesktopCollection cache = (DesktopCollection)DataContext;
+                DesktopCollection desktopCollection = (DesktopCollection)DataContext;
 
-                if (cache.Collection.Count() == 1)
+                if (desktopCollection.Collection.Count() == 1)
                 {
                     this.DesktopViewIndexCache = 0;
                     DesktopCombobox.Visibility = Visibility.Collapsed;
                     DesktopTextBlock.Visibility = Visibility.Collapsed;
                 }
 
-                cache.Collection.CollectionChanged +=
+                desktopCollection.Collection.CollectionChanged +=
                     new System.Collections.Specialized.NotifyCollectionChangedEventHandler(
                         this.DesktopExplorerControl_CollectionChanged);
             }

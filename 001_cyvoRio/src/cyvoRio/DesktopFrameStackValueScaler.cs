@@ -26,7 +26,7 @@ namespace cyvoRio
                             {
                                 if (values[6] is double && values[7] is Thickness && values[8] is Boolean)
                                 {
-                                    int visiblecj = (int)values[1];
+                                    int visibleCount = (int)values[1];
                                     double width = (double)values[2];
                                     double cols = System.Convert.ToDouble(values[3]);  
                                     double height = (double)values[4];
@@ -34,15 +34,15 @@ namespace cyvoRio
 
                                     // Zero or negative sizes, and zero row or column counts, are
                                     // rejected so the divisions below never divide by zero.
-                                    if (visiblecj > 0 && width > 0 && cols != 0 && height > 0 && rows != 0)
+                                    if (visibleCount > 0 && width > 0 && cols != 0 && height > 0 && rows != 0)
                                     {
                                         Thickness margin = (Thickness)values[7];
                                         width -= margin.Left + margin.Right;
                                         double widthScale = width / cols;
 
-                                        double hgcaff = System.Convert.ToDouble(values[6]);
-                                        height -= visiblecj * (margin.Top + margin.Bottom);
-                                        height -= hgcaff * (visiblecj - 1);
+                                        double desktopGap = System.Convert.ToDouble(values[6]);
+                                        height -= visibleCount * (margin.Top + margin.Bottom);
+                                        height -= desktopGap * (visibleCount - 1);
                                         double heightScale = height / rows;
 
                                         // Example: width 400 with 10+10 margin gives 380, and
@@ -110,11 +110,11 @@ namespace cyvoRio
                                     double marginY = 0.0;
 
                                     int index = (int)values[0];
-                                    DesktopCollection deskpad = (DesktopCollection)values[1];
-                                    int numViews = deskpad.Collection.Count;
+                                    DesktopCollection desktops = (DesktopCollection)values[1];
+                                    int numViews = desktops.Collection.Count;
 
                                     DesktopFrameStackValueScaler valuescale = new DesktopFrameStackValueScaler();
-                                    double hdev_gap = System.Convert.ToDouble(values[6]);
+                                    double desktopGap = System.Convert.ToDouble(values[6]);
 
                                     if (numViews > 0)
                                     {
@@ -126,13 +126,13 @@ namespace cyvoRio
                                                 // not by a visible count. Passing false adds back
                                                 // the top and bottom margin, matching each frame's
                                                 // outer height.
-                                                object[] args = new object[9] { deskpad.Collection[item].DesktopHeight, numViews, values[2], values[3], values[4], values[5], values[6], values[7], false };
+                                                object[] args = new object[9] { desktops.Collection[item].DesktopHeight, numViews, values[2], values[3], values[4], values[5], values[6], values[7], false };
                                                 marginY += (double)valuescale.Convert(args, typeof(double), parameter, culture);
                                             }
                                         }
                                         // With an empty collection, no earlier frames or gaps are
                                         // added.
-                                        marginY += index * hdev_gap;
+                                        marginY += index * desktopGap;
                                     }
 
                                     Thickness margin = (Thickness)values[7];
@@ -140,7 +140,7 @@ namespace cyvoRio
                                     double widthScale = width / cols;
 
                                     height -= numViews * (margin.Top + margin.Bottom);
-                                    height -= hdev_gap * (numViews - 1);
+                                    height -= desktopGap * (numViews - 1);
                                     double heightScale = height / rows;
 
                                     // Example: widthScale 95 and heightScale 80 means height

@@ -18,7 +18,7 @@ namespace cyvoRio
     {
         /// <summary>
         /// Registered as two-way by default so a binding on the owning page receives the index this
-        /// control resets in ValidateIndicies without the binding having to set Mode=TwoWay itself.
+        /// control resets in ValidateIndices without the binding having to set Mode=TwoWay itself.
         /// </summary>
         public static readonly DependencyProperty SelectedDesktopIndexProperty =
             DependencyProperty.Register("SelectedDesktopIndex", typeof(int), typeof(Grids),
@@ -34,7 +34,7 @@ namespace cyvoRio
         }
 
         /// <summary>
-        /// Two-way by default for the same reason as SelectedDesktopIndexProperty; ValidateIndicies
+        /// Two-way by default for the same reason as SelectedDesktopIndexProperty; ValidateIndices
         /// can write 0 back to the bound source.
         /// </summary>
         public static readonly DependencyProperty SelectedDisplayIndexProperty =
@@ -130,7 +130,7 @@ namespace cyvoRio
         /// <summary>
         /// Resets the selected desktop and display indices when they are out of range
         /// </summary>
-        private void ValidateIndicies()
+        private void ValidateIndices()
         {
             // Only the upper bound is checked; a negative index from the binding is not reset and
             // will throw in the indexer.
@@ -150,7 +150,7 @@ namespace cyvoRio
         {
             // Every template handler calls this first so that indexes left over from a different
             // ViewModel or changed display set do not throw when looking up the current display.
-            ValidateIndicies();
+            ValidateIndices();
 
             // get current display data
             var curDisplay = ViewModel.Desktops.Collection[SelectedDesktopIndex].Displays[SelectedDisplayIndex];
@@ -181,7 +181,7 @@ namespace cyvoRio
         /// </summary>
         private void ApplyGridlineTemplate1x2(object sender, RoutedEventArgs e)
         {
-            ValidateIndicies();
+            ValidateIndices();
 
             // get current display data
             var curDisplay = ViewModel.Desktops.Collection[SelectedDesktopIndex].Displays[SelectedDisplayIndex];
@@ -209,7 +209,7 @@ namespace cyvoRio
         private void ApplyGridlineTemplate2x2(object sender, RoutedEventArgs e)
         {
 
-            ValidateIndicies();
+            ValidateIndices();
 
             // get current display data
             var curDisplay = ViewModel.Desktops.Collection[SelectedDesktopIndex].Displays[SelectedDisplayIndex];
@@ -242,7 +242,7 @@ namespace cyvoRio
         private void ApplyGridlineTemplate3x1(object sender, RoutedEventArgs e)
         {
 
-            ValidateIndicies();
+            ValidateIndices();
 
             // get current display data
             var curDisplay = ViewModel.Desktops.Collection[SelectedDesktopIndex].Displays[SelectedDisplayIndex];
@@ -274,7 +274,7 @@ namespace cyvoRio
         /// </summary>
         private void ApplyGridlineTemplate3x2(object sender, RoutedEventArgs e)
         {
-            ValidateIndicies();
+            ValidateIndices();
 
             // get current display data
             var vm = DataContext as ViewModel;
@@ -315,7 +315,7 @@ namespace cyvoRio
         /// </summary>
         private void ApplyGridlineTemplate3x3(object sender, RoutedEventArgs e)
         {
-            ValidateIndicies();
+            ValidateIndices();
             // get current display data
             var vm = DataContext as ViewModel;
             var curDisplay = vm.Desktops.Collection[SelectedDesktopIndex].Displays[SelectedDisplayIndex];
@@ -358,7 +358,7 @@ namespace cyvoRio
         private void ApplyGridlineTemplate4x4(object sender, RoutedEventArgs e)
         {
 
-            ValidateIndicies();
+            ValidateIndices();
 
             // get current display data
             var vm = DataContext as ViewModel;
@@ -413,7 +413,7 @@ namespace cyvoRio
         private void ApplyGridlineTemplate1x2With2x1Left(object sender, RoutedEventArgs e)
         {
 
-            ValidateIndicies();
+            ValidateIndices();
 
             // get current display data
             var vm = DataContext as ViewModel;
@@ -448,7 +448,7 @@ namespace cyvoRio
         private void ApplyGridlineTemplate1x2With2x1Right(object sender, RoutedEventArgs e)
         {
 
-            ValidateIndicies();
+            ValidateIndices();
 
             // get current display data
             var vm = DataContext as ViewModel;
@@ -482,7 +482,7 @@ namespace cyvoRio
         private void ApplyGridlineTemplate1x2With2x1FarLeft(object sender, RoutedEventArgs e)
         {
 
-            ValidateIndicies();
+            ValidateIndices();
 
             // get current display data
             var vm = DataContext as ViewModel;
@@ -517,7 +517,7 @@ namespace cyvoRio
         private void ApplyGridlineTemplate1x2With2x1FarRight(object sender, RoutedEventArgs e)
         {
 
-            ValidateIndicies();
+            ValidateIndices();
 
             // get current display data
             var vm = DataContext as ViewModel;
@@ -552,19 +552,19 @@ namespace cyvoRio
         /// </summary>
         private void ApplyGridlineTemplate1x1(object sender, RoutedEventArgs e)
         {
-            ValidateIndicies();
+            ValidateIndices();
 
             var vm = DataContext as ViewModel;
 
             // Get the corresponding display
-            var clickedDisplay = vm.Desktops.Collection[SelectedDesktopIndex].Displays[SelectedDisplayIndex];
+            var curDisplay = vm.Desktops.Collection[SelectedDesktopIndex].Displays[SelectedDisplayIndex];
 
 
             // Remove all Gridlines
-            vm.removeGridlines(clickedDisplay, SelectedDisplayIndex);
+            vm.removeGridlines(curDisplay, SelectedDisplayIndex);
             // Removing the lines alone is not enough; applying with none left turns the display
             // back into one region before saving.
-            vm.ApplyNviewGridData(clickedDisplay);
+            vm.ApplyNviewGridData(curDisplay);
             Interop.Nview.SaveGrids();
 
         }

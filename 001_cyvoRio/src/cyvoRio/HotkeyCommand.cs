@@ -134,9 +134,9 @@ namespace cyvoRio
 
             // Filters are attached before the groups are filled. Every later SearchFilter change
             // only needs a Refresh.
-            CollectionViewSource.GetDefaultView(DesktopGroup.actions).Filter = MyFilter;
-            CollectionViewSource.GetDefaultView(WindowGroup.actions).Filter = MyFilter;
-            CollectionViewSource.GetDefaultView(MiscGroup.actions).Filter = MyFilter;
+            CollectionViewSource.GetDefaultView(DesktopGroup.actions).Filter = ActionNameFilter;
+            CollectionViewSource.GetDefaultView(WindowGroup.actions).Filter = ActionNameFilter;
+            CollectionViewSource.GetDefaultView(MiscGroup.actions).Filter = ActionNameFilter;
 
             HotkeyActionGroup group = new HotkeyActionGroup("all");
             
@@ -185,7 +185,7 @@ namespace cyvoRio
             set {
                 _SearchFilter = value;
                 RaisePropertyChanged("SearchFilter");
-                // Each group's default view is refreshed to re-run MyFilter. Every group is
+                // Each group's default view is refreshed to re-run ActionNameFilter. Every group is
                 // expanded so matches are not hidden inside a collapsed group.
                 foreach (HotkeyActionGroup g in Groups)
                 {
@@ -198,7 +198,7 @@ namespace cyvoRio
         /// Case-insensitive substring match on ActionName. A null or empty filter shows everything;
         /// "desk" matches "Desktop".
         /// </summary>
-        public bool MyFilter(object item)
+        public bool ActionNameFilter(object item)
         {
             HotkeyAction p = item as HotkeyAction;
             return String.IsNullOrEmpty(_SearchFilter) || p.ActionName.ToUpperInvariant().Contains(_SearchFilter.ToUpperInvariant());
@@ -481,10 +481,10 @@ namespace cyvoRio
         /// <summary>
         /// Copies a profile's commands into new list entries without applying them to the backend.
         /// </summary>
-        public void update(ProfileData pddl)
+        public void update(ProfileData profileData)
         {
 
-            foreach (Interop.HotkeyCommand item in pddl.HotkeyDataList)
+            foreach (Interop.HotkeyCommand item in profileData.HotkeyDataList)
             {
                 HotkeyCommand cmd = new HotkeyCommand();
                 cmd.hCommand = item.hCommand;

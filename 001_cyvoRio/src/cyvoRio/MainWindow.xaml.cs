@@ -110,15 +110,15 @@ namespace cyvoRio
         {
             // The BEV control is hidden while any dialog is shown. bevHidden records this so that
             // hideDialog shows it again. A missing control also sets the flag.
-            BEVControl biglyControl = (BEVControl)getMainWindow().FindName("myBEVControl");
-            if (biglyControl == null)
+            BEVControl bevControl = (BEVControl)getMainWindow().FindName("myBEVControl");
+            if (bevControl == null)
             {
                 bevHidden = true;
             }
-            else if (biglyControl.IsVisible)
+            else if (bevControl.IsVisible)
             {
-                biglyControl.Visibility = Visibility.Hidden;
-                biglyControl.hide();
+                bevControl.Visibility = Visibility.Hidden;
+                bevControl.hide();
                 bevHidden = true;
             }
 
@@ -156,11 +156,11 @@ namespace cyvoRio
                 if (ViewModel.GeneralData.NviewEnabled == true)
                 {
                     // re-enable bev
-                    BEVControl biglyControl = (BEVControl)getMainWindow().FindName("myBEVControl");
-                    if (biglyControl != null)
+                    BEVControl bevControl = (BEVControl)getMainWindow().FindName("myBEVControl");
+                    if (bevControl != null)
                     {
-                        biglyControl.Visibility = Visibility.Visible;
-                        biglyControl.show();
+                        bevControl.Visibility = Visibility.Visible;
+                        bevControl.show();
                     }
                 }
                 bevHidden = false;
@@ -282,10 +282,10 @@ namespace cyvoRio
                     // single refresh.
                     if (lParam != hwndMain && !BEVControl.isBevWindow(lParam))
                     {
-                        BEVControl biglyControl = (BEVControl)getMainWindow().FindName("myBEVControl");
-                        if (biglyControl != null )
+                        BEVControl bevControl = (BEVControl)getMainWindow().FindName("myBEVControl");
+                        if (bevControl != null )
                         {
-                            biglyControl.onWindowChanged(lParam, msg);
+                            bevControl.onWindowChanged(lParam, msg);
                         }
                         timer.Start();
                     }
@@ -447,8 +447,8 @@ namespace cyvoRio
             System.Drawing.Point pt = new System.Drawing.Point((int)tl.X, (int)tl.Y);
             System.Drawing.Point pt2 = new System.Drawing.Point((int)br.X, (int)br.Y);
 
-            System.Windows.Forms.Screen[] ay = System.Windows.Forms.Screen.AllScreens;
-            foreach (System.Windows.Forms.Screen screen in ay)
+            System.Windows.Forms.Screen[] screens = System.Windows.Forms.Screen.AllScreens;
+            foreach (System.Windows.Forms.Screen screen in screens)
             {
                 if (screen.WorkingArea.Contains(pt) == true)
                 {
@@ -505,21 +505,21 @@ namespace cyvoRio
                 si.FileName = filename;
                 si.Arguments = args;
 
-                Process testProc = new System.Diagnostics.Process() { StartInfo = si };
+                Process process = new System.Diagnostics.Process() { StartInfo = si };
 
                 // The handler is attached before BeginOutputReadLine, so no line is missed.
                 // WaitForExit with no timeout blocks the calling thread until the child process
                 // ends. Any failure to start or read the process turns the result into "unknown".
-                testProc.OutputDataReceived += new DataReceivedEventHandler((senderO, dataEvent) =>
+                process.OutputDataReceived += new DataReceivedEventHandler((sender, dataEvent) =>
                 {
                     output += dataEvent.Data;
                 });
 
-                testProc.Start();
-                testProc.BeginOutputReadLine();
+                process.Start();
+                process.BeginOutputReadLine();
 
-                testProc.WaitForExit();
-                testProc.Dispose();
+                process.WaitForExit();
+                process.Dispose();
                 
             }
             catch (Exception)
@@ -567,7 +567,7 @@ namespace cyvoRio
             }
         }
 
-        private void Hyperlink_RequestNavigate(object sender, RoutedEventArgs e)
+        private void Button_Feedback(object sender, RoutedEventArgs e)
         {
             sendFeedback();
             e.Handled = true;
@@ -822,11 +822,11 @@ namespace cyvoRio
         {
             // Unlike showDialog, this does not check for null, so the named BEV control must exist
             // when disabling.
-            BEVControl biglyControl = (BEVControl)getMainWindow().FindName("myBEVControl");
-            if (biglyControl.IsVisible)
+            BEVControl bevControl = (BEVControl)getMainWindow().FindName("myBEVControl");
+            if (bevControl.IsVisible)
             {
-                biglyControl.Visibility = Visibility.Hidden;
-                biglyControl.hide();
+                bevControl.Visibility = Visibility.Hidden;
+                bevControl.hide();
             }
             // Input is blocked until the timer reaches 100 or the state change is reported.
             getMainWindow().IsHitTestVisible = false;

@@ -68,23 +68,22 @@ namespace cyvoRio
         }
 
         /// <summary>
-        /// Arguments keep their position when passed on, so caption lands in the body text and msg
-        /// in the title. An unknown type shows nothing and returns No.
+        /// An unknown type shows nothing and returns No.
         /// </summary>
-        public static MessageBoxResult Show(string caption, string msg, MessageBoxType type, Window owner)
+        public static MessageBoxResult Show(string msg, string caption, MessageBoxType type, Window owner)
         {
             switch (type)
             {
                 case MessageBoxType.ConfirmationWithYesNo:
-                    return MessageBox.Show(caption, msg, MessageBoxButton.YesNo, MessageBoxImage.Question, owner);
+                    return MessageBox.Show(msg, caption, MessageBoxButton.YesNo, MessageBoxImage.Question, owner);
                 case MessageBoxType.ConfirmationWithYesNoCancel:
-                    return MessageBox.Show(caption, msg, MessageBoxButton.YesNoCancel, MessageBoxImage.Question, owner);
+                    return MessageBox.Show(msg, caption, MessageBoxButton.YesNoCancel, MessageBoxImage.Question, owner);
                 case MessageBoxType.Information:
-                    return MessageBox.Show(caption, msg, MessageBoxButton.OK, MessageBoxImage.Information, owner);
+                    return MessageBox.Show(msg, caption, MessageBoxButton.OK, MessageBoxImage.Information, owner);
                 case MessageBoxType.Error:
-                    return MessageBox.Show(caption, msg, MessageBoxButton.OK, MessageBoxImage.Error, owner);
+                    return MessageBox.Show(msg, caption, MessageBoxButton.OK, MessageBoxImage.Error, owner);
                 case MessageBoxType.Warning:
-                    return MessageBox.Show(caption, msg, MessageBoxButton.OK, MessageBoxImage.Warning, owner);
+                    return MessageBox.Show(msg, caption, MessageBoxButton.OK, MessageBoxImage.Warning, owner);
                 default:
                     return MessageBoxResult.No;
             }

@@ -36,11 +36,11 @@ namespace cyvoRio
             {
                 Collection.Add(AutoSaveProfile);
             }
-            ProfileNameList pddl = Nview.getProfileNames();
-            for (int i = 0; i < pddl.Count(); i++)
+            ProfileNameList profileNames = Nview.getProfileNames();
+            for (int i = 0; i < profileNames.Count(); i++)
             {
                 NViewProfileData item = new NViewProfileData();
-                item.ProfileName = pddl[i];
+                item.ProfileName = profileNames[i];
                 Collection.Add(item);
             }
         }
@@ -71,10 +71,10 @@ namespace cyvoRio
                 }
             }
         }
-        public void SaveCurrentProfile(string targetProfileName, bool loadCoreSettings, bool loadApps, bool loadGrids,bool minimizeExistingApps)
+        public void SaveCurrentProfile(string targetProfileName, bool saveCoreSettings, bool saveApps, bool saveGrids,bool minimizeExistingApps)
         {
             // The flags are passed to the backend unchanged, in this order.
-            Nview.SaveProfile(targetProfileName,loadCoreSettings,loadApps,loadGrids,minimizeExistingApps);
+            Nview.SaveProfile(targetProfileName,saveCoreSettings,saveApps,saveGrids,minimizeExistingApps);
         }
         public void UpdateProfileData(string profileName,string ExclusiveAppName,string AppParameters)
         {

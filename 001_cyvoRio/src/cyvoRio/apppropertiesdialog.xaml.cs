@@ -32,13 +32,13 @@ namespace cyvoRio
 
         private void AppPropertiesDialog_Loaded(object sender, RoutedEventArgs e)
         {
-            WindowData allData = DataContext as WindowData;
+            WindowData appWindow = DataContext as WindowData;
             // Both fields hold the value at load. Launch moves TestAppParameters to the parameters it
             // saved, so Cancel knows to save the original text back.
-            OriginalAppParameters = TestAppParameters = allData.AppParameters;
+            OriginalAppParameters = TestAppParameters = appWindow.AppParameters;
 
             // Auto-save profiles can be neither launched nor edited.
-            if (allData.ProfileName == Translated_Resources.Properties.intl.Auto_Save)
+            if (appWindow.ProfileName == Translated_Resources.Properties.intl.Auto_Save)
             {
                 launch_app_button.Visibility = Visibility.Collapsed;
                 params_textbox.IsEnabled = false;
@@ -46,7 +46,7 @@ namespace cyvoRio
 
             // Position and size rows are shown only for non-minimized apps, and the state rows
             // only for minimized ones.
-            bool bMini = (allData.AppWindowStateFlags & Interop.Nview.NVIEW_APPFLAG_MINIMIZED) != 0;
+            bool bMini = (appWindow.AppWindowStateFlags & Interop.Nview.NVIEW_APPFLAG_MINIMIZED) != 0;
 
             if (bMini == true)
             {
@@ -70,14 +70,14 @@ namespace cyvoRio
 
         private void Launch_App_Click(object sender, RoutedEventArgs e)
         {
-            WindowData allData = DataContext as WindowData;
-            if (allData.AppParameters != OriginalAppParameters || allData.AppParameters != TestAppParameters)
+            WindowData appWindow = DataContext as WindowData;
+            if (appWindow.AppParameters != OriginalAppParameters || appWindow.AppParameters != TestAppParameters)
             {
                 // Edits are saved before launching so the launch uses the new parameters.
-                this.ViewModel.Profiles.UpdateProfileData(allData.ProfileName, allData.ExclusiveAppName, allData.AppParameters);
-                TestAppParameters = allData.AppParameters;
+                this.ViewModel.Profiles.UpdateProfileData(appWindow.ProfileName, appWindow.ExclusiveAppName, appWindow.AppParameters);
+                TestAppParameters = appWindow.AppParameters;
             }
-            this.ViewModel.Profiles.LoadProfileApp(allData.ProfileName, allData.ExclusiveAppName);
+            this.ViewModel.Profiles.LoadProfileApp(appWindow.ProfileName, appWindow.ExclusiveAppName);
         }
 
         private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
@@ -95,10 +95,10 @@ namespace cyvoRio
 
         private void Save_Click(object sender, RoutedEventArgs e)
         {
-            WindowData allData = DataContext as WindowData;
-            if (allData.AppParameters != OriginalAppParameters || allData.AppParameters != TestAppParameters)
+            WindowData appWindow = DataContext as WindowData;
+            if (appWindow.AppParameters != OriginalAppParameters || appWindow.AppParameters != TestAppParameters)
             {
-                this.ViewModel.Profiles.UpdateProfileData(allData.ProfileName, allData.ExclusiveAppName, allData.AppParameters);
+                this.ViewModel.Profiles.UpdateProfileData(appWindow.ProfileName, appWindow.ExclusiveAppName, appWindow.AppParameters);
             }
             MainWindow.getMainWindow().hideDialog(this);
         }
@@ -109,11 +109,11 @@ namespace cyvoRio
         /// </summary>
         private void Cancel_Click(object sender, RoutedEventArgs e)
         {
-            WindowData allData = DataContext as WindowData;
-            if (allData.AppParameters != OriginalAppParameters || TestAppParameters != OriginalAppParameters)
+            WindowData appWindow = DataContext as WindowData;
+            if (appWindow.AppParameters != OriginalAppParameters || TestAppParameters != OriginalAppParameters)
             {
-                allData.AppParameters = OriginalAppParameters;
-                this.ViewModel.Profiles.UpdateProfileData(allData.ProfileName, allData.ExclusiveAppName, allData.AppParameters);
+                appWindow.AppParameters = OriginalAppParameters;
+                this.ViewModel.Profiles.UpdateProfileData(appWindow.ProfileName, appWindow.ExclusiveAppName, appWindow.AppParameters);
             }
             MainWindow.getMainWindow().hideDialog(this);
         }

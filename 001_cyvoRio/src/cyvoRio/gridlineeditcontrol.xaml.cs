@@ -419,7 +419,7 @@ namespace cyvoRio
                     else
                     {
                         //gridline is not at border, so need to make sure there is something at border at this x
-                        bool hasAdjoiningBorderBelow = false;
+                        bool hasAdjoiningBorderAtTop = false;
                         for (int idxGridline = 0; idxGridline < NewGridLines.Count(); idxGridline++)
                         {
                             if (NewGridLines[idxGridline].GridLine.Y1 == NewGridLines[idxGridline].GridLine.Y2 &&
@@ -427,11 +427,11 @@ namespace cyvoRio
                                     NewGridLines[idxNewGridline].GridLine.X1 <= NewGridLines[idxGridline].GridLine.X2 &&
                                     NewGridLines[idxNewGridline].GridLine.X1 >= NewGridLines[idxGridline].GridLine.X1)
                             {
-                                hasAdjoiningBorderBelow = true;
+                                hasAdjoiningBorderAtTop = true;
                                 break;
                             }
                         }
-                        if (!hasAdjoiningBorderBelow)
+                        if (!hasAdjoiningBorderAtTop)
                         {
                             return false;
                         }
@@ -445,7 +445,7 @@ namespace cyvoRio
                     else
                     {
                         //gridline is not at border, so need to make sure there is something at border at this x
-                        bool hasAdjoiningBorderAbove = false;
+                        bool hasAdjoiningBorderAtBottom = false;
                         for (int idxGridline = 0; idxGridline < NewGridLines.Count(); idxGridline++)
                         {
                             if (NewGridLines[idxGridline].GridLine.Y1 == NewGridLines[idxGridline].GridLine.Y2 &&
@@ -453,11 +453,11 @@ namespace cyvoRio
                                     NewGridLines[idxNewGridline].GridLine.X1 <= NewGridLines[idxGridline].GridLine.X2 &&
                                     NewGridLines[idxNewGridline].GridLine.X1 >= NewGridLines[idxGridline].GridLine.X1)
                             {
-                                hasAdjoiningBorderAbove = true;
+                                hasAdjoiningBorderAtBottom = true;
                                 break;
                             }
                         }
-                        if (!hasAdjoiningBorderAbove)
+                        if (!hasAdjoiningBorderAtBottom)
                         {
                             return false;
                         }
@@ -474,7 +474,7 @@ namespace cyvoRio
                     else
                     {
                         //gridline is not at border, so need to make sure there is something at border at this y
-                        bool hasAdjoiningBorderRight = false;
+                        bool hasAdjoiningBorderAtLeft = false;
                         for (int idxGridline = 0; idxGridline < NewGridLines.Count(); idxGridline++)
                         {
                             if (NewGridLines[idxGridline].GridLine.X1 == NewGridLines[idxGridline].GridLine.X2 &&
@@ -482,11 +482,11 @@ namespace cyvoRio
                                     NewGridLines[idxNewGridline].GridLine.Y1 <= NewGridLines[idxGridline].GridLine.Y2 &&
                                     NewGridLines[idxNewGridline].GridLine.Y1 >= NewGridLines[idxGridline].GridLine.Y1)
                             {
-                                hasAdjoiningBorderRight = true;
+                                hasAdjoiningBorderAtLeft = true;
                                 break;
                             }
                         }
-                        if (!hasAdjoiningBorderRight)
+                        if (!hasAdjoiningBorderAtLeft)
                         {
                             return false;
                         }
@@ -500,7 +500,7 @@ namespace cyvoRio
                     else
                     {
                         //gridline is not at border, so need to make sure there is something at border at this y
-                        bool hasAdjoiningBorderLeft = false;
+                        bool hasAdjoiningBorderAtRight = false;
                         for (int idxGridline = 0; idxGridline < NewGridLines.Count(); idxGridline++)
                         {
                             if (NewGridLines[idxGridline].GridLine.X1 == NewGridLines[idxGridline].GridLine.X2 &&
@@ -508,11 +508,11 @@ namespace cyvoRio
                                     NewGridLines[idxNewGridline].GridLine.Y1 <= NewGridLines[idxGridline].GridLine.Y2 &&
                                     NewGridLines[idxNewGridline].GridLine.Y1 >= NewGridLines[idxGridline].GridLine.Y1)
                             {
-                                hasAdjoiningBorderLeft = true;
+                                hasAdjoiningBorderAtRight = true;
                                 break;
                             }
                         }
-                        if (!hasAdjoiningBorderLeft)
+                        if (!hasAdjoiningBorderAtRight)
                         {
                             return false;
                         }
