@@ -83,8 +83,7 @@ namespace BEV
                     baseWindow = new LayeredWindow(true);
                     baseWindow.FlowDirection = this.FlowDirection;
 
-                    Window owner = Application.Current.MainWindow;
-                    baseWindow.Owner = owner;
+                    baseWindow.Owner = Application.Current.MainWindow;
                     int value = nativeCalls.GetWindowLong(baseWindow.hwnd, (int)Nview.nvGWL.nvGWL_EXSTYLE);
                     nativeCalls.SetWindowLong(baseWindow.hwnd, (int)Nview.nvGWL.nvGWL_EXSTYLE, value | (int)Nview.LAYEREDWINEXFLAGS.WS_EX_TOOLWINDOW);
 
@@ -118,8 +117,7 @@ namespace BEV
                     topWindow.PreviewMouseWheel += new MouseWheelEventHandler(BEVControl_PreviewMouseWheel);
                     topWindow.FlowDirection = this.FlowDirection;
 
-                    Window owner = Application.Current.MainWindow;
-                    topWindow.Owner = owner;
+                    topWindow.Owner = Application.Current.MainWindow;
 
                     Canvas c = new Canvas();
                     topWindow.Content = c;

@@ -94,8 +94,7 @@ namespace BEV
                 // exactly.
                 BEVModel.Instance.Scale = BEVModel.Instance.ScaleToFitA * BEVModel.Instance.Zoom;
 
-                Desktop tempDesktop = (Desktop) this.DataContext;
-                tempDesktop.showPerDisplayWindowLists(true);
+                ((Desktop)this.DataContext).showPerDisplayWindowLists(true);
             }
         }
 

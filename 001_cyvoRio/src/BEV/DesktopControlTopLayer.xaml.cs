@@ -50,11 +50,10 @@ namespace BEV
         private void MenuItem_Rename(object sender, RoutedEventArgs e)
         {
             var dlg = new DesktopPropertiesDialog() { Owner = Window.GetWindow(this), DataContext = this.m_Desktop };
-            var resultOfDialog = dlg.ShowDialog();
 
             // ShowDialog returns a nullable bool, so only an explicit OK renames; cancel or close
             // gives false or null.
-            if (resultOfDialog == true)
+            if (dlg.ShowDialog() == true)
                 m_Desktop.rename();
         }
 

@@ -22,12 +22,12 @@ namespace BEV
                 {
                     // Example: 0.1 * 1920 - 20 = 172. With 0.01, the result -0.8 is raised to 30.
                     // The vertical branch has no minimum.
-                    textWidth = ((double)values[0] * (double)desktop.Bounds.Width) - 20;
+                    textWidth = ((double)values[0] * desktop.Bounds.Width) - 20;
                     textWidth = textWidth < 30 ? 30 : textWidth;
                 }
                 else
                 {
-                    textWidth = (BEVModel.Instance.ScaleToFitA * (double)desktop.Bounds.Width) - 20;
+                    textWidth = (BEVModel.Instance.ScaleToFitA * desktop.Bounds.Width) - 20;
                 }
             }
 

@@ -329,7 +329,7 @@ namespace BEV
                     // starting at 100, a step of -10 is cut to -7.
                     while (v.X < 0) // make sure not starting in onmonitor zoneS
                     {
-                        Rect testRect = new Rect(actual.Left + dragData.transparentBorderLeft + v.X, actual.Top, (double)1, actual.Height);
+                        Rect testRect = new Rect(actual.Left + dragData.transparentBorderLeft + v.X, actual.Top, 1, actual.Height);
                         DisplayOverlapTest firstTest = new DisplayOverlapTest(m_Desktop.Displays, testRect);
                         if (firstTest.totalWorkRectOverlapPercentage != 0) break;
                         v.X++;
@@ -351,7 +351,7 @@ namespace BEV
                     // right edge, less the right transparent border.
                     while (v.X > 0) // make sure not starting in onmonitor zoneS
                     {
-                        Rect testRect = new Rect(actual.Right - 1 - dragData.transparentBorderRight + v.X, actual.Top, (double)1, actual.Height);
+                        Rect testRect = new Rect(actual.Right - 1 - dragData.transparentBorderRight + v.X, actual.Top, 1, actual.Height);
                         DisplayOverlapTest firstTest = new DisplayOverlapTest(m_Desktop.Displays, testRect);
                         if (firstTest.totalWorkRectOverlapPercentage != 0) break;
                         v.X--;
@@ -375,7 +375,7 @@ namespace BEV
                     // inside the top transparent border.
                     while (v.Y < 0) // make sure not starting in onmonitor zoneS
                     {
-                        Rect testRect = new Rect(actual.Left, actual.Top + dragData.transparentBorderTop + v.Y, actual.Width, (double)1);
+                        Rect testRect = new Rect(actual.Left, actual.Top + dragData.transparentBorderTop + v.Y, actual.Width, 1);
                         DisplayOverlapTest firstTest = new DisplayOverlapTest(m_Desktop.Displays, testRect);
                         if (firstTest.totalWorkRectOverlapPercentage != 0) break;
                         v.Y++;
@@ -395,7 +395,7 @@ namespace BEV
                     {
                         // The row sits one unit above the bottom edge, less the bottom transparent
                         // border.
-                        Rect testRect = new Rect(actual.Left, actual.Bottom - 1 - dragData.transparentBorderBottom + v.Y, actual.Width, (double)1);
+                        Rect testRect = new Rect(actual.Left, actual.Bottom - 1 - dragData.transparentBorderBottom + v.Y, actual.Width, 1);
                         DisplayOverlapTest firstTest = new DisplayOverlapTest(m_Desktop.Displays, testRect);
                         if (firstTest.totalWorkRectOverlapPercentage != 0) break;
                         v.Y--;
@@ -456,7 +456,7 @@ namespace BEV
             rect.ReleaseMouseCapture();
             var window = (WindowViewModel)rect.DataContext;
             if (window.IsTaskbar) return;
-            Interop.WindowData.moveWindowBehindWindow(((WindowViewModel)rect.DataContext).hwnd, BEVModel.Instance.mainhWnd);
+            Interop.WindowData.moveWindowBehindWindow(window.hwnd, BEVModel.Instance.mainhWnd);
             m_Desktop.showPerDisplayWindowLists(true);
         }
 

@@ -53,7 +53,7 @@ namespace cyvoRio
                     if (selectedProfile != null)
                     {
                         // Delete the selected app window
-                        WindowData curAppWn = (this.DataContext as NViewDesktopData).AppWindows[this.selectedAppIndex] as WindowData;
+                        WindowData curAppWn = (this.DataContext as NViewDesktopData).AppWindows[this.selectedAppIndex];
                         // The app is removed by name from the profile chosen on the profiles page,
                         // not from this view. With no profile selected, nothing is removed.
                         selectedProfile.UpdateProfileData(curAppWn.ExclusiveAppName, "#DELETE#");
@@ -68,7 +68,7 @@ namespace cyvoRio
                     if (selectedProfile != null)
                     {
                         // Delete the selected app window
-                        WindowData curAppWn = (this.DataContext as NViewDisplayData).AppWindows[this.selectedAppIndex] as WindowData;
+                        WindowData curAppWn = (this.DataContext as NViewDisplayData).AppWindows[this.selectedAppIndex];
                         selectedProfile.UpdateProfileData(curAppWn.ExclusiveAppName, "#DELETE#");
                     }
                 }
@@ -98,11 +98,11 @@ namespace cyvoRio
                 AppPropertiesDialog appProperties = new AppPropertiesDialog();
                 if (this.DataContext is NViewDesktopData)
                 {
-                    appProperties.DataContext = (this.DataContext as NViewDesktopData).AppWindows[this.selectedAppIndex] as WindowData;
+                    appProperties.DataContext = (this.DataContext as NViewDesktopData).AppWindows[this.selectedAppIndex];
                 }
                 else if (this.DataContext is NViewDisplayData)
                 {
-                    appProperties.DataContext = (this.DataContext as NViewDisplayData).AppWindows[this.selectedAppIndex] as WindowData;
+                    appProperties.DataContext = (this.DataContext as NViewDisplayData).AppWindows[this.selectedAppIndex];
                 }
                 MainWindow.getMainWindow().showDialog(appProperties);
             }

@@ -36,7 +36,7 @@ namespace cyvoRio
                 // Children that are not Grids add no width and no stop.
                 if (c is Grid)
                 {
-                    dAccum += ((Grid)c).ActualWidth;
+                    dAccum += c.ActualWidth;
                     if (dAccum > this.Ribbonbar.ScrollableWidth)
                         dAccum = this.Ribbonbar.ScrollableWidth;
                     this.RibbonbarTabstops.Add(dAccum);

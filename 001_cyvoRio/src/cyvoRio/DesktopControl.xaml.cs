@@ -180,13 +180,11 @@ namespace cyvoRio
                         marginLeft = marginLeft + widthScaledDiff;  
                     }
 
-                    Thickness newmargin = new Thickness(marginLeft, marginTop, 0, 0) ;
-                    return newmargin;
+                    return new Thickness(marginLeft, marginTop, 0, 0);
                 }
             }
             // Any mistyped, zero or non-positive input yields no offset.
-            Thickness defMargin = new Thickness(0, 0, 0, 0);
-            return (defMargin);
+            return new Thickness(0, 0, 0, 0);
         }
 
         public Object[] ConvertBack(Object value, Type[] targetTypes, Object parameter, System.Globalization.CultureInfo culture)

@@ -52,9 +52,7 @@ namespace cyvoRio
                                         // becomes 160 + 20 = 180.
                                         double calcScale = (widthScale < heightScale) ? widthScale : heightScale;
                                         double propVal = System.Convert.ToDouble(values[0]);
-                                        double marginVal = 0;
-
-                                        marginVal = (bool)values[8] ? margin.Left + margin.Right : margin.Top + margin.Bottom;
+                                        double marginVal = (bool)values[8] ? margin.Left + margin.Right : margin.Top + margin.Bottom;
                                         return (propVal * calcScale) + marginVal;
                                     }
                                 }

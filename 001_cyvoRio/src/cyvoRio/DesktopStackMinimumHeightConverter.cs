@@ -39,12 +39,11 @@ namespace cyvoRio
                     Thickness margin = (Thickness)values[6];
                     double header_non_padding = hdev_gap + visibleCount * (margin.Top + margin.Bottom);
                     double desktopGap = System.Convert.ToDouble(values[5]);
-                    double left_over = header_non_padding + desktopGap * (visibleCount - 1) - 20;
-                    return left_over;
+                    return header_non_padding + desktopGap * (visibleCount - 1) - 20;
                 }
             }
 
-            return System.Convert.ToDouble(0);
+            return 0.0;
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)

@@ -129,8 +129,7 @@ namespace cyvoRio
             DesktopGroup = new HotkeyActionGroup(intl.Desktop_Manager);
             WindowGroup = new HotkeyActionGroup(intl.Window_Manager);
 
-            var miscName = intl.ZZ_Miscellaneous;
-            MiscGroup = new HotkeyActionGroup(miscName);
+            MiscGroup = new HotkeyActionGroup(intl.ZZ_Miscellaneous);
 
             // Filters are attached before the groups are filled. Every later SearchFilter change
             // only needs a Refresh.
@@ -345,7 +344,7 @@ namespace cyvoRio
             
             // Confirm the combination is not one 
             // already registered by the system                  
-            if (Interop.HotkeyCommand.isSystemHotkey((uint)((int)KeyInterop.VirtualKeyFromKey(k)), (uint)modKey))
+            if (Interop.HotkeyCommand.isSystemHotkey((uint)KeyInterop.VirtualKeyFromKey(k), (uint)modKey))
             {
                 return false;
             }
@@ -431,7 +430,7 @@ namespace cyvoRio
                         Key k = KeyInterop.KeyFromVirtualKey((Int16)((ulong)this.hotkey >> 16));
                         // Reverses the packing in setKey: the high 16 bits are the virtual key,
                         // and the low 8 bits are the modifier flags.
-                        _hotkeyString = hotkeyToString(k, (ModifierKeys)(int)(this.hotkey & 0xFF));
+                        _hotkeyString = hotkeyToString(k, (ModifierKeys)(this.hotkey & 0xFF));
                     }
                     else
                     {

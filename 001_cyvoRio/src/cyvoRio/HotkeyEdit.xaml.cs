@@ -90,9 +90,7 @@ namespace cyvoRio
     private void HotkeyKeystrokeTextBox_KeyDown(object sender, KeyEventArgs e)
     {
       // With Alt held, WPF reports Key.System and puts the real key in SystemKey.
-      Key key = (e.Key == Key.System) ?
-                  key = e.SystemKey :
-                  key = e.Key;
+      Key key = (e.Key == Key.System) ? e.SystemKey : e.Key;
 
       // Allow tab commands to work:
       if (e.Key == Key.Tab && Keyboard.Modifiers == ModifierKeys.None)

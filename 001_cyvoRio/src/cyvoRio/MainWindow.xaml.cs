@@ -423,9 +423,7 @@ namespace cyvoRio
             Rect posRect = new Rect(location.Left, location.Top, location.Right - location.Left , location.Bottom - location.Top);
 
             Matrix deviceMatrix = PresentationSource.FromVisual(Application.Current.MainWindow).CompositionTarget.TransformFromDevice;
-            Rect pos = new Rect(deviceMatrix.Transform(posRect.TopLeft), deviceMatrix.Transform(posRect.BottomRight));
-
-            return pos;
+            return new Rect(deviceMatrix.Transform(posRect.TopLeft), deviceMatrix.Transform(posRect.BottomRight));
 
         }
         

@@ -26,8 +26,8 @@
             if (vUsePercentage)
           {
             // Example: 1920 × 1080 against a 3840 × 2160 reference gives "50% × 50%".
-            int uiRelWidth = (int)Math.Round(uiWidth * 100d / (double)vRect.Width);
-            int uiRelHeight = (int)Math.Round(uiHeight * 100d / (double)vRect.Height);
+            int uiRelWidth = (int)Math.Round(uiWidth * 100d / vRect.Width);
+            int uiRelHeight = (int)Math.Round(uiHeight * 100d / vRect.Height);
             string percent = "%";
             return uiRelWidth + percent + separator + uiRelHeight + percent;
           }
